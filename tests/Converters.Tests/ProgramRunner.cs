@@ -8,27 +8,33 @@ using Xunit;
 namespace Converters.Tests
 {
     /// <summary>
-    /// Runs a converter's own Main in this process, with the console captured.
+    /// Runs a converter's own Main with the console captured, each run in an application domain of
+    /// its own: the programs keep their arguments in static fields.
     /// </summary>
-    static class ProgramRunner
+    class ProgramRunner : MarshalByRefObject
     {
         public static string Run(string assemblyName, string input, params string[] args)
         {
-            var entryPoint = Assembly.Load(assemblyName).EntryPoint;
-            var output = new StringWriter();
-            var oldOut = Console.Out;
-            var oldIn = Console.In;
-            Console.SetOut(output);
-            Console.SetIn(new StringReader(input ?? ""));
+            var domain = AppDomain.CreateDomain(assemblyName, null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                entryPoint.Invoke(null, entryPoint.GetParameters().Length == 0 ? null : new object[] { args });
+                var runner = (ProgramRunner)domain.CreateInstanceAndUnwrap(typeof(ProgramRunner).Assembly.FullName, typeof(ProgramRunner).FullName);
+                return runner.RunHere(assemblyName, input, args);
             }
             finally
             {
-                Console.SetOut(oldOut);
-                Console.SetIn(oldIn);
+                AppDomain.Unload(domain);
             }
+        }
+
+        public string RunHere(string assemblyName, string input, string[] args)
+        {
+            var entryPoint = Assembly.Load(assemblyName).EntryPoint;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            Console.SetIn(new StringReader(input ?? ""));
+            entryPoint.Invoke(null, entryPoint.GetParameters().Length == 0 ? null : new object[] { args });
+            Console.Out.Flush();
             return output.ToString();
         }
 
