@@ -330,8 +330,8 @@ namespace LogView
         private void Open_Click(object sender, RoutedEventArgs e)
         {
             if (string.IsNullOrEmpty(viewModel.FilePath)) return;
-            // Process.Start opens the file with the program associated to its extension.
-            System.Diagnostics.Process.Start(viewModel.FilePath);
+            // The shell opens the file with the program associated to its extension.
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(viewModel.FilePath) { UseShellExecute = true });
         }
         private void AutoScrollCheckBox_Click(object sender, RoutedEventArgs e)
         {
@@ -357,10 +357,12 @@ namespace LogView
         }
         private void UnwrapLines()
         {
+            wrapLinesCheckBox.IsChecked = false;
             LinesList.SetValue(ScrollViewer.HorizontalScrollBarVisibilityProperty, ScrollBarVisibility.Auto);
         }
         private void WrapLines()
         {
+            wrapLinesCheckBox.IsChecked = true;
             LinesList.SetValue(ScrollViewer.HorizontalScrollBarVisibilityProperty, ScrollBarVisibility.Disabled);
         }
         private void AlwaysOnTopCheckBox_Click(object sender, RoutedEventArgs e)

@@ -11,7 +11,7 @@ namespace TordaVex.Models
         /// <summary>
         /// propName must match the property name exactly. With no subscribers, nothing is raised.
         /// </summary>
-        protected void NotifyPropertyChagned(string propName)
+        protected void NotifyPropertyChanged(string propName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propName));
         }

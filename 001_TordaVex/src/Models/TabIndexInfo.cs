@@ -18,7 +18,7 @@ namespace TordaVex.Models
             set
             {
                 index = value;
-                NotifyPropertyChagned(nameof(Index));
+                NotifyPropertyChanged(nameof(Index));
             }
         }
     }

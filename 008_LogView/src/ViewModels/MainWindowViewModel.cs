@@ -9,6 +9,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
+using TordaVex.Models;
 
 namespace LogView.ViewModels
 {
@@ -16,7 +17,7 @@ namespace LogView.ViewModels
     /// Reloads the whole file whenever its last write time changes, polling every 100 ms on the UI
     /// thread.
     /// </summary>
-    public class MainWindowViewModel : ViewModelBase
+    public class MainWindowViewModel : ObservableObject
     {
         #region Fields
         private Dictionary<string, Color> highlightDictionary;

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace LogView
+{
+    public partial class App : Application
+    {
+    }
+}
