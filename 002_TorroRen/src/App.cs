@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Threading;
+using TorroRen.Models;
 
 namespace TorroRen
 {
@@ -22,6 +23,7 @@ namespace TorroRen
             Console.WriteLine("See log file for more details");
             // Relative path: lands in the working directory and overwrites any earlier log.
             File.WriteAllLines("log.txt", new string[] { e.Exception.GetType().ToString(), e.Exception.Message, Environment.NewLine, "Stack Trace:", e.Exception.StackTrace });
+            Environment.ExitCode = (int)AppExitCode.Error;
             Current.Shutdown();
         }
     }

@@ -114,10 +114,10 @@ namespace TorroRen
             }
 
             // An -Output folder switches to extraction mode, which needs settings from a readable
-            // file.
+            // file; without a settings file there are none.
             if (!string.IsNullOrEmpty(_outputFolderPath))
             {
-                if (_currentSettings == Models.Settings.InvalidSettings)
+                if (_currentSettings == null || _currentSettings == Models.Settings.InvalidSettings)
                 {
                     string msg = "Invalid settings file. Please pass a valid settings file or remove the -Output parameter to create a new one";
                     // Thrown before any await in this method, so it surfaces through Window_Loaded
@@ -248,8 +248,10 @@ namespace TorroRen
         private void Exit(AppExitCode exitCode)
         {
             // Stored before Close because Window_Closing picks its prompt from this value. Success
-            // closes with no prompt.
+            // closes with no prompt. The generated Main ignores Run's result, so the process takes
+            // its exit code from Environment.ExitCode.
             _exitCode = exitCode;
+            Environment.ExitCode = (int)exitCode;
             Close();
         }
 

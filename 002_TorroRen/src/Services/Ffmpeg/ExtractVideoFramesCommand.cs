@@ -42,7 +42,7 @@ namespace TorroRen.Services.Ffmpeg
 
         protected override string BuildArguments()
         {
-            string pathStart = $"{outFolderPath}/ {outFileFormat}";
+            string pathStart = $"{outFolderPath}/{outFileFormat}";
             // The filter keeps frames whose index is a multiple of skip; the comma is escaped so
             // the filter text is read as one expression.
             return $"-y -ss {from.ToHHMMSSString()} -to {to.ToHHMMSSString()} -i \"{inputVideoPath}\" -vf \"select = not(mod(n\\, {skip}))\"" +
