@@ -13,6 +13,7 @@ using System.Windows.Threading;
 using TordaVex.FormItems;
 using TordaVex.Models;
 using TordaVex.Helpers;
+using TorroRen.Helpers;
 using TordaVex.UserControls;
 using FormItems.Abstractions;
 using System.Windows.Documents;

@@ -1,3 +1,4 @@
+using TorroRen.Helpers;
 using System.Windows.Controls;
 using System.Windows.Input;
 

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using TordaVex.Helpers;
+using TorroRen.Helpers;
 using TordaVex.Models;
 using TordaVex.UserControls;
 using FormItems.Abstractions;

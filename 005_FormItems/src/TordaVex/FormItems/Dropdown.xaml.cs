@@ -1,4 +1,3 @@
-using DocScanFx;
 using TordaVex.Helpers;
 using TordaVex.Models;
 using FormItems.Abstractions;
@@ -9,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using static TordaVex.Helpers.DP;
+using static TorroRen.Helpers.DP;
 using static TordaVex.Helpers.Extensions;
 
 namespace TordaVex.FormItems

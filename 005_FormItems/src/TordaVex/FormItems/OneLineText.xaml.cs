@@ -1,4 +1,3 @@
-using DocScanFx;
 using TordaVex.Helpers;
 using TordaVex.Models;
 using TordaVex.UserControls;
@@ -8,7 +7,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using static TordaVex.Helpers.DP;
+using static TorroRen.Helpers.DP;
 using static TordaVex.Helpers.Extensions;
 
 namespace TordaVex.FormItems

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using TordaVex.Helpers;
-using static TordaVex.Helpers.DP;
+using static TorroRen.Helpers.DP;
 using static TordaVex.Helpers.Extensions;
 using FormItems.Helpers;
 using TordaVex.Models;
