@@ -7,7 +7,7 @@ namespace TordaVex.Helpers
 {
     public static class GroupHelper
     {
-        public static string Group(IEnumerable<CallaLio_Form_Editor.UserControls.InsertionRectangle> items)
+        public static string Group(IEnumerable<DocScanFx_Form_Editor.UserControls.InsertionRectangle> items)
         {
             // 6 hex characters taken from a new GUID with its dashes removed.
             string groupId = Guid.NewGuid().ToString().Replace("-", string.Empty).Substring(0, 6);
@@ -29,7 +29,7 @@ namespace TordaVex.Helpers
             return groupId;
         }
 
-        public static void Ungroup(IEnumerable<CallaLio_Form_Editor.UserControls.InsertionRectangle> items)
+        public static void Ungroup(IEnumerable<DocScanFx_Form_Editor.UserControls.InsertionRectangle> items)
         {
             // Throws unless every item shares one non-empty group id.
             if (!AreGroup(items))
@@ -40,11 +40,11 @@ namespace TordaVex.Helpers
                 IGroupable item = (IGroupable)i.FormItem;
                 item.Ungroup();
 
-                i.MoveThumbColor = CallaLio_Form_Editor.UserControls.InsertionRectangle.DefaultMoveThumbColor;
+                i.MoveThumbColor = DocScanFx_Form_Editor.UserControls.InsertionRectangle.DefaultMoveThumbColor;
             }
         }
 
-        public static bool AreGroup(IEnumerable<CallaLio_Form_Editor.UserControls.InsertionRectangle> items, out string groupId)
+        public static bool AreGroup(IEnumerable<DocScanFx_Form_Editor.UserControls.InsertionRectangle> items, out string groupId)
         {
             bool result = AreGroup(items);
 
@@ -60,7 +60,7 @@ namespace TordaVex.Helpers
         /// Requires a non-empty sequence, because First() throws on an empty one. An empty or null
         /// GroupId counts as not grouped.
         /// </summary>
-        public static bool AreGroup(IEnumerable<CallaLio_Form_Editor.UserControls.InsertionRectangle> items)
+        public static bool AreGroup(IEnumerable<DocScanFx_Form_Editor.UserControls.InsertionRectangle> items)
         {
             var groups = items.Select(i => i.FormItem as IGroupable);
             var gid = groups.First().GroupId;

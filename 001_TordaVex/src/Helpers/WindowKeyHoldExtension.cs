@@ -1,4 +1,4 @@
-using CallaLio_Form_Editor.UserControls;
+using DocScanFx_Form_Editor.UserControls;
 using TordaVex.Models;
 using System;
 using System.Windows;

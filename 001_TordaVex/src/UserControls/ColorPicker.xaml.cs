@@ -1,4 +1,5 @@
 using TordaVex.Helpers;
+using TorroRen.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

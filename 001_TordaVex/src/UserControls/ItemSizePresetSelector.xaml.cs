@@ -1,4 +1,5 @@
 using TordaVex.Helpers;
+using TorroRen.Helpers;
 using TordaVex.Models;
 using FormItems.Abstractions;
 using System.Windows;
@@ -32,9 +33,8 @@ namespace TordaVex.UserControls
             // Presets without a case leave the checked button unchanged.
             switch (preset)
             {
-                // None has no button of its own. It shows as Custom, and checking Custom stores
-                // None, so the two map to each other both ways.
-                case ItemSizePreset.None:
+                // Custom is the preset of an item sized by hand, and checking Custom stores it.
+                case ItemSizePreset.Custom:
                     control.customRadioButton.IsChecked = true;
                     break;
                 case ItemSizePreset.Small:
@@ -71,7 +71,7 @@ namespace TordaVex.UserControls
 
         private void CustomRadioButton_Checked(object sender, RoutedEventArgs e)
         {
-            SelectedSizePreset = ItemSizePreset.None;
+            SelectedSizePreset = ItemSizePreset.Custom;
         }
     }
 }

@@ -1,4 +1,5 @@
 using TordaVex.Helpers;
+using TorroRen.Helpers;
 using TordaVex.Models;
 using FormItems.Abstractions;
 using System.Windows;
@@ -40,11 +41,11 @@ namespace TordaVex.UserControls
             {
                 control.noneRadioButton.IsChecked = true;
             }
-            else if (mode == ItemViewMode.ReadonlyView)
+            else if (mode == ItemViewMode.ReadOnly)
             {
                 control.readonlyRadioButton.IsChecked = true;
             }
-            else if (mode == ItemViewMode.RequiredView)
+            else if (mode == ItemViewMode.Required)
             {
                 control.requiredRadioButton.IsChecked = true;
             }
@@ -55,12 +56,12 @@ namespace TordaVex.UserControls
         /// </summary>
         private void ReadonlyRadioButton_Checked(object sender, RoutedEventArgs e)
         {
-            SelectedViewMode = ItemViewMode.ReadonlyView;
+            SelectedViewMode = ItemViewMode.ReadOnly;
         }
 
         private void RequiredRadioButton_Checked(object sender, RoutedEventArgs e)
         {
-            SelectedViewMode = ItemViewMode.RequiredView;
+            SelectedViewMode = ItemViewMode.Required;
         }
 
         private void NoneRadioButton_Checked(object sender, RoutedEventArgs e)

@@ -1,4 +1,5 @@
 using TordaVex.Helpers;
+using TorroRen.Helpers;
 using FormItems.Abstractions;
 using System;
 using System.Windows;
@@ -14,7 +15,7 @@ namespace TordaVex.UserControls
     public partial class TextFieldEditor : UserControl, IItemTextEditor
     {
         public static readonly DependencyProperty SelectedInputModeProperty = DP.Register<TextInputMode, TextFieldEditor>(
-            "SelectedInputMode", TextInputMode.Typed);
+            "SelectedInputMode", TextInputMode.AnyText);
 
         public static readonly DependencyProperty ShowInputModeControlProperty = DP.Register<bool, TextFieldEditor>(
             "ShowInputModeControl", false);
@@ -24,7 +25,7 @@ namespace TordaVex.UserControls
         /// least one font.
         /// </summary>
         public static readonly DependencyProperty SelectedFontFamilyProperty = DP.Register<FontFamily, TextFieldEditor>(
-            "SelectedFontFamily", Fonts.All[0]);
+            "SelectedFontFamily", Helpers.Fonts.All[0]);
 
         public static readonly DependencyProperty AcceptReturnProperty = DP.Register<bool, TextFieldEditor>("AcceptReturn");
 
@@ -83,9 +84,10 @@ namespace TordaVex.UserControls
                 newMode != SelectedInputMode)
             {
                 // SelectedInputMode still holds the old mode here. The combo box binds it one-way,
-                // so picking an item never writes it back.
+                // so the pick is written back here, after the event.
                 ManualTextInputModeChanged?.Invoke(this, 
                     new InputModeChangedArgs(selectedMode: newMode, prevMode: SelectedInputMode));
+                SelectedInputMode = newMode;
             }
         }
     }

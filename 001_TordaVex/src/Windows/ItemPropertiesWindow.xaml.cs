@@ -295,11 +295,11 @@ namespace TordaVex.Windows
 
         /// <summary>
         /// Any manual size, font or input-mode edit means the item no longer matches a preset, so
-        /// the selection resets to None.
+        /// the selection resets to Custom.
         /// </summary>
         private void InvalidatePreset()
         {
-            ItemSizePresetSelector.SelectedSizePreset = ItemSizePreset.None;
+            ItemSizePresetSelector.SelectedSizePreset = ItemSizePreset.Custom;
         }
 
         private void DropdownDesigner_ManualSelectedInputModeChanged(object sender, InputModeChangedArgs e)

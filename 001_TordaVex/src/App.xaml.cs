@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace TordaVex
+{
+    public partial class App : Application
+    {
+    }
+}
