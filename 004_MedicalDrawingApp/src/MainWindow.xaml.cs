@@ -264,7 +264,11 @@ namespace MedicalDrawingApp
                     switch (imagePickerDialog.ResultType)
                     {
                         case null:
+                            // Reset with the handler detached, as for the image drawer, so the
+                            // handler does not run on the emptied selection.
+                            drawingToolsListBox.SelectionChanged -= DrawingToolListBox_SelectionChanged;
                             drawingToolsListBox.SelectedItem = DrawingTool.None;
+                            drawingToolsListBox.SelectionChanged += DrawingToolListBox_SelectionChanged;
                             return null;
                         case PickerResultType.ImageFile:
                             shapeDrawerBase = new ImageDrawer(inkCanvas, Cursors.Cross, imagePickerDialog.SelectedFilePath);
@@ -665,7 +669,7 @@ namespace MedicalDrawingApp
                 RootGrid.Background = new SolidColorBrush(Colors.DarkGray);
                 // ActualWidth may still be zero before layout has run. Width, set just above, is
                 // the value this code controls.
-                var actualCanvasWidth = inkCanvas.ActualWidth * scale;
+                var actualCanvasWidth = inkCanvas.Width * scale;
                 double difference = 650 - actualCanvasWidth;              
                
                 ContainerCanvas.Width = actualCanvasWidth;
@@ -1051,6 +1055,11 @@ namespace MedicalDrawingApp
                     shapeResizer = new ShapeResizer(line);
                     inkCanvas.Children.Add(shapeResizer);
                 }
+                else
+                {
+                    // The drawer took the shape off the canvas.
+                    inkCanvas.Children.Add(line);
+                }
             }
             else if (e.Shape is Polyline polyline && polyline.GetArea() > 0)
             {
@@ -1069,6 +1078,10 @@ namespace MedicalDrawingApp
             {
                 shapeResizer = new ShapeResizer(e.Shape);
                 inkCanvas.Children.Add(shapeResizer);
+            }
+            else
+            {
+                inkCanvas.Children.Add(e.Shape);
             }
 
             //enabling disabled hit test visible 

@@ -9,7 +9,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Xml;
-using CallaLio_Form_Editor.UserControls;
+using DocScanFx_Form_Editor.UserControls;
 using FormItems.Render;
 using MedicalDrawingApp.Controls;
 using MedicalDrawingApp.Extentions;
@@ -347,7 +347,6 @@ namespace MedicalDrawingApp.FormRender
                     Opacity = IsHighlighter ? 0.5 : 1
                 };
                 arrow.SetValue(AttachedProperties.DrawingToolProperty,DrawingTool.Arrow);
-                arrow.Fill = new SolidColorBrush(color);
             }
 
             arrow.SetValue(InkCanvas.LeftProperty, x);
