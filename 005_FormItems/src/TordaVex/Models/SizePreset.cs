@@ -1,6 +1,7 @@
 using DocScanFx_Form_Editor.UserControls;
 using FormItems.Abstractions;
 using TordaVex.FormItems;
+using TordaVex.Helpers;
 using TordaVex.UserControls;
 
 namespace TordaVex.Models
@@ -27,7 +28,7 @@ namespace TordaVex.Models
         public static SizePreset CreateFor(InsertionRectangle item)
         {
             var preset = Create(item.AreaWidth);
-            if (item.FormItem is CheckedBox || item.FormItem is UncheckedBox)
+            if (!FormItemHelpers.IsTextBasedItem(item))
                 return preset;
 
             preset.FontSize = item.FontSize;
