@@ -75,6 +75,7 @@ namespace DocScanFx_Form_Editor.UserControls
             InsertionPoint = initalPoint;
             this.parentPanel = parentPanel;
             InitializeComponent();
+            MoveThumbColor = DefaultMoveThumbColor;
 
             SetValue(Canvas.LeftProperty, (double)initalPoint.X);
             // Lifts the rectangle by the size-tip height so its top edge, below the tip, lands on
@@ -106,6 +107,7 @@ namespace DocScanFx_Form_Editor.UserControls
             InsertionPoint = initalPoint;
             this.parentPanel = parentPanel;
             InitializeComponent();
+            MoveThumbColor = DefaultMoveThumbColor;
 
             SetValue(Canvas.LeftProperty, (double)initalPoint.X);
             SetValue(Canvas.TopProperty, (double)initalPoint.Y);
@@ -121,7 +123,7 @@ namespace DocScanFx_Form_Editor.UserControls
             mainContainerGrid.Children.Insert(0, (UserControl)formItem);
             parentPanel.Children.Add(this);
             // The item ignores hit tests until a properties window is registered, so clicks fall
-            // through to the rectangle and thumbs.
+            // through to the container grid's transparent background and reach this rectangle.
             _formItem.IsHitTestVisible = false;
             IsReleased = true;
         }
@@ -296,7 +298,9 @@ namespace DocScanFx_Form_Editor.UserControls
 
         private static void WidhtChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-
+            // The item's area keeps the width even after Finialize has removed the rectangle
+            // that held it.
+            ((InsertionRectangle)d).mainContainerGrid.Width = (double)e.NewValue;
         }
 
         private void ParentPanel_MouseWheel(object sender, MouseWheelEventArgs e)

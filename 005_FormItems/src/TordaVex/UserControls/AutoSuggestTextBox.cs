@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Media;
 using System.Windows.Threading;
 
 namespace TordaVex.UserControls
@@ -27,6 +29,9 @@ namespace TordaVex.UserControls
 
         public AutoSuggestTextBox()
         {
+            // The item's own border holds the frame and fill, which PrepareForPrintingOnImage clears.
+            Background = Brushes.Transparent;
+            BorderThickness = new Thickness(0);
             suggestionsPopup = new Popup
             {
                 PlacementTarget = this,
