@@ -1059,6 +1059,7 @@ namespace MedicalDrawingApp
                 {
                     // The drawer took the shape off the canvas.
                     inkCanvas.Children.Add(line);
+                    undo.Push(line);
                 }
             }
             else if (e.Shape is Polyline polyline && polyline.GetArea() > 0)
@@ -1082,6 +1083,7 @@ namespace MedicalDrawingApp
             else
             {
                 inkCanvas.Children.Add(e.Shape);
+                undo.Push(e.Shape);
             }
 
             //enabling disabled hit test visible 

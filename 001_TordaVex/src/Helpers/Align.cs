@@ -87,7 +87,7 @@ namespace TordaVex.Helpers
 				double y = i.Y + i.Height;
 				if (y > yBacket)
 				{
-					yBacket = i.Y;
+					yBacket = y;
 
 					bottomY = y;
 				}

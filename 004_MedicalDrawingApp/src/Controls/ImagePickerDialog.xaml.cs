@@ -153,8 +153,8 @@ namespace MedicalDrawingApp.Controls
 
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
-            // ResultType is left as set by an earlier selection, so callers should not rely on it
-            // alone after Cancel.
+            // An earlier selection is dropped, so callers see that nothing was picked.
+            ResultType = null;
             SelectedFilePath = null;
             Close();
         }
