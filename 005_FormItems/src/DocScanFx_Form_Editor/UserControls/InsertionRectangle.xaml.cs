@@ -298,9 +298,7 @@ namespace DocScanFx_Form_Editor.UserControls
 
         private static void WidhtChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // The item's area keeps the width even after Finialize has removed the rectangle
-            // that held it.
-            ((InsertionRectangle)d).mainContainerGrid.Width = (double)e.NewValue;
+
         }
 
         private void ParentPanel_MouseWheel(object sender, MouseWheelEventArgs e)
