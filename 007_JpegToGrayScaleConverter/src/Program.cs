@@ -38,10 +38,9 @@ namespace JpegToGrayScaleConverter
             else
             {
                 // Arguments are taken as two flag/value pairs in either order. A repeated flag
-                // such as "-i a -i b" makes Dictionary.Add throw an ArgumentException, which
-                // nothing here catches.
-                argsDictionary.Add(args[0], args[1]);
-                argsDictionary.Add(args[2], args[3]);
+                // such as "-i a -i b" keeps the last value, and Run reports the missing one.
+                argsDictionary[args[0]] = args[1];
+                argsDictionary[args[2]] = args[3];
 
                 Run();
             }
@@ -78,7 +77,11 @@ namespace JpegToGrayScaleConverter
             var converted = FreeImage.CreateFromBitmap(bitmap);
             var grayScaled = FreeImage.ConvertToGreyscale(converted);
             // SaveEx chooses the output format from the extension of the output path.
-            FreeImage.SaveEx(grayScaled, outputFilePath);
+            if (!FreeImage.SaveEx(grayScaled, outputFilePath))
+            {
+                ShowErrorMessage("Output file could not be saved, its extension names no supported image format.");
+                return;
+            }
 
             WriteLine("Done.");
         }
@@ -110,9 +113,8 @@ namespace JpegToGrayScaleConverter
         static void EnusreOutputPath(string outFilePath)
         {
             var file = System.IO.Path.GetFileName(outFilePath);
-            // Replace strips every occurrence of the file name, not only the trailing one, so a
-            // folder with the same name as the file is also cut out of the path.
-            var path = outFilePath.Replace(file, string.Empty);
+            // Only the trailing file name is cut off, so a folder whose name holds it stays whole.
+            var path = outFilePath.Substring(0, outFilePath.Length - file.Length);
 
             // A bare file name has no folder part, so it is written relative to the working
             // directory.

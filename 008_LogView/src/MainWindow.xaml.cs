@@ -263,9 +263,8 @@ namespace LogView
                     // Values are separated by '|'; adding the same keyword twice, even under
                     // different colors, throws from Dictionary.Add.
                     string[] highLightedStrings = colorString.Split('|');
-                    // Only the first letter is raised, which matches single-word color names; a
-                    // multi-word name such as "darkred" becomes "Darkred" and GetProperty returns
-                    // null.
+                    // The property lookup ignores case, so a multi-word name such as "darkred"
+                    // finds DarkRed.
                     Color color = GetColorByName(keyNoLead.CapitalizeFirstLetter());
                     foreach (string item in highLightedStrings)
                     {
@@ -395,7 +394,7 @@ namespace LogView
         /// </summary>
         private Color GetColorByName(string colorName)
         {
-            return (Color)typeof(Colors).GetProperty(colorName).GetValue(null, null);
+            return (Color)typeof(Colors).GetProperty(colorName, BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase).GetValue(null, null);
         }
         #endregion
     }

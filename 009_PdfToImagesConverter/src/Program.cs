@@ -105,6 +105,7 @@ namespace PdfToImagesConverter
                         // Any extension other than png is saved as JPEG. This only holds because
                         // EnsureOutputFileExtension allows only png or jpg.
                         image.Save(fileName, outputExtension == "png" ? ImageFormat.Png : ImageFormat.Jpeg);
+                        image.Dispose();
                         WriteLine($"Page {i + 1} Done");
                     }
                     WriteLine($"Finished, converted {document.PageCount} pages to {outputExtension} images", ConsoleColor.Green);

@@ -94,29 +94,33 @@ namespace TiffToImageConverter
         static void ConvertTifFile(string srcPath, string outPath)
         {
             var srcImage = Image.FromFile(srcPath);
-            // Only the first frame dimension is used; for TIFF that is the page dimension.
-            var tifFrameDimension = new FrameDimension(srcImage.FrameDimensionsList[0]); 
-            int frameCount = srcImage.GetFrameCount(tifFrameDimension);
-
-            for(int i = 0; i < frameCount; i++)
+            try
             {
-                srcImage.SelectActiveFrame(tifFrameDimension, i);
-                var destPath = GetFullOutPath(outPath, i);
-                // The format follows the chosen extension; anything other than png is saved as
-                // JPEG.
-                srcImage.Save(destPath, outputExtension == "png" ? ImageFormat.Png : ImageFormat.Jpeg);
+                // Only the first frame dimension is used; for TIFF that is the page dimension.
+                var tifFrameDimension = new FrameDimension(srcImage.FrameDimensionsList[0]); 
+                int frameCount = srcImage.GetFrameCount(tifFrameDimension);
 
-                // The single-page message prints after that page has already been saved.
-                if(frameCount == 1) WriteLine("Converting single-page tif file...");
-                else WriteLine($"Page {i+1} Done");
+                for(int i = 0; i < frameCount; i++)
+                {
+                    srcImage.SelectActiveFrame(tifFrameDimension, i);
+                    var destPath = GetFullOutPath(outPath, i);
+                    // The format follows the chosen extension; anything other than png is saved as
+                    // JPEG.
+                    srcImage.Save(destPath, outputExtension == "png" ? ImageFormat.Png : ImageFormat.Jpeg);
 
+                    // The single-page message prints after that page has already been saved.
+                    if(frameCount == 1) WriteLine("Converting single-page tif file...");
+                    else WriteLine($"Page {i+1} Done");
+
+                }
+
+                WriteLine($"Finished, converted {frameCount} pages to {outputExtension} images", ConsoleColor.Green);
             }
-
-            WriteLine($"Finished, converted {frameCount} pages to {outputExtension} images", ConsoleColor.Green);
-
-            // Not reached if a save throws, so the source file can stay open until the process
-            // exits.
-            srcImage.Dispose();
+            finally
+            {
+                // Also reached when a save throws, so the source file is closed either way.
+                srcImage.Dispose();
+            }
         }
 
         /// <summary>

@@ -55,5 +55,18 @@ namespace Converters.Tests
             Assert.Contains("Only Jpeg files are allowed", text);
             Assert.False(Directory.Exists(Path.Combine(folder, "out")));
         }
+
+        [Fact]
+        public void OutputOfAnUnknownFormatIsReportedNotDone()
+        {
+            var folder = ProgramRunner.NewFolder();
+            var photo = Path.Combine(folder, "photo.jpg");
+            WriteColourJpeg(photo);
+
+            var text = ProgramRunner.Run("JpegToGrayScaleConverter", null, "-i", photo, "-o", Path.Combine(folder, "gray.xyz"));
+
+            Assert.Contains("could not be saved", text);
+            Assert.DoesNotContain("Done.", text);
+        }
     }
 }

@@ -26,6 +26,7 @@ namespace TorroRen.UserControls
         private readonly DispatcherTimer _hideButtonTimer;
         private readonly DispatcherTimer _positonCheckTimer;
         private bool _buttonFadingIn = false;
+        private bool _positionFromPlayback = false;
 
         public VideoPlayer()
         {
@@ -117,12 +118,14 @@ namespace TorroRen.UserControls
 
         /// <summary>
         /// Runs only while Playing (see StateChangedCallback). Each tick mirrors the playback
-        /// position into CurrentPosition every 100 ms, and that change also goes through
-        /// CurrentPositionChangedCallback.
+        /// position into CurrentPosition every 100 ms; CurrentPositionChangedCallback does not
+        /// seek back to it.
         /// </summary>
         private void PositonCheckTimer_Tick(object sender, EventArgs e)
         {
+            _positionFromPlayback = true;
             CurrentPosition = mediaElement.Position;
+            _positionFromPlayback = false;
         }
 
         private void PlayPauseButton_Click(object sender, RoutedEventArgs e)
@@ -179,12 +182,13 @@ namespace TorroRen.UserControls
         }
 
         /// <summary>
-        /// Every change of CurrentPosition seeks the element. This includes changes pushed back
-        /// through the trim marker's two-way binding.
+        /// Every change of CurrentPosition but the playback's own seeks the element. This includes
+        /// changes pushed back through the trim marker's two-way binding.
         /// </summary>
         private static async void CurrentPositionChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var thisControl = (VideoPlayer)d;
+            if (thisControl._positionFromPlayback) return;
             thisControl.mediaElement.Position = (TimeSpan)e.NewValue;
 
             // When paused, play for 100 ms and pause again so the frame at the new position is

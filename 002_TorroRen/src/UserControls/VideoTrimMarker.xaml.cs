@@ -162,7 +162,7 @@ namespace TorroRen.UserControls
             // check for overlapping playback marker
             if (canvas.ActualWidth - width2 - 22 < positionThumb.GetLeft())
             {
-                AdjustPositionThumb(left + trimLengthRect.ActualWidth + 22);
+                AdjustPositionThumb(left + trimLengthRect.Width + 22);
             }
 
             SetThumbToolTip(trimEndThumb);

@@ -144,6 +144,8 @@ namespace ImageToMultiFrameDicomConverter
                 case LogOutput.File:
                     // CreateText overwrites any existing log.txt in the working directory.
                     var fileStream = File.CreateText(_logFilePath);
+                    // The writer stays open for the whole run: each line is flushed so none is lost at exit.
+                    fileStream.AutoFlush = true;
                     LogManager.SetImplementation(new TextWriterLogManager(fileStream));
                     break;
             }

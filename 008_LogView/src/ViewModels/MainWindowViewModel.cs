@@ -103,9 +103,11 @@ namespace LogView.ViewModels
         private string ReadEntireFile()
         {
             // The write time is taken before reading, so a change made during the read is seen on
-            // the next tick.
-            lastEditTime = File.GetLastWriteTime(FilePath);
-            return File.ReadAllText(FilePath);
+            // the next tick. It is kept only once the read succeeds, so a failed read is retried.
+            var editTime = File.GetLastWriteTime(FilePath);
+            var text = File.ReadAllText(FilePath);
+            lastEditTime = editTime;
+            return text;
         }
         private void AddToLinesList(string text)
         {
@@ -136,7 +138,6 @@ namespace LogView.ViewModels
             if (string.IsNullOrEmpty(FilePath)) return;
             var text = ReadEntireFile();
             AddToLinesList(text);
-            lastEditTime = File.GetLastWriteTime(FilePath);
             timer.Start();
             IsAttached = true;
         }
