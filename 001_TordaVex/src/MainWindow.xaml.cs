@@ -170,11 +170,12 @@ namespace TordaVex
                 this.scrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
             } else
             {
-                // When the height fits, both scroll bars are disabled, the reserved scroll bar
-                // width is taken back, and the toolbar row plus 3 for the border is added to the
-                // height.
+                // When the height fits, the vertical scroll bar is disabled, and the horizontal one
+                // too when the width fits, the reserved scroll bar width is taken back, and the
+                // toolbar row plus 3 for the border is added to the height.
                 this.scrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Disabled;
-                this.scrollViewer.HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled;
+                if (image.Width * scale <= workingArea.Width)
+                    this.scrollViewer.HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled;
                 fullWidth -= SystemParameters.VerticalScrollBarWidth;
                 var toolbarHeight = (GridLength)Application.Current.Resources["ToolbarHeight"];
                 fullHeight += toolbarHeight.Value + 3;
@@ -469,7 +470,19 @@ namespace TordaVex
             else
             {
                 if (result == MessageBoxResult.Yes)
-                    GenerateXmlForm();
+                {
+                    try
+                    {
+                        GenerateXmlForm();
+                    }
+                    catch (Exception ex)
+                    {
+                        // A failed save, such as one with no -form path, keeps the window open.
+                        MessageBox.Show($"Save failed. {ex.Message}.", "Form Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                        e.Cancel = true;
+                        return;
+                    }
+                }
 
                 // Other windows are closed only after saving, so a Yes answer writes the form
                 // first.
@@ -578,7 +591,7 @@ namespace TordaVex
                     // The handler is attached before Release so pasted items go through the same
                     // registration as inserted ones (allItems, undo stack), but without opening
                     // the properties window.
-                    rect.Released += (s, args) => OnInsertionRectangleReleased((InsertionRectangle)s, false);
+                    rect.Released += PastedRect_Released;
                     rect.SelectionDrag += Rect_SelectionDrag;
                     rect.Release();
                 }
@@ -588,10 +601,18 @@ namespace TordaVex
                 {
                     Canvas.SetLeft(cloned, maxLeft);
                 }
-                cloned.Released += (s, args) => OnInsertionRectangleReleased((InsertionRectangle)s, false);
+                cloned.Released += PastedRect_Released;
                 cloned.SelectionDrag += Rect_SelectionDrag;
                 cloned.Release();
             }
+        }
+
+        private void PastedRect_Released(object sender, ItemAreaInfo info)
+        {
+            InsertionRectangle rect = (InsertionRectangle)sender;
+            // Detached so later drags of the pasted item do not register it again.
+            rect.Released -= PastedRect_Released;
+            OnInsertionRectangleReleased(rect, false);
         }
 
         private bool IsOutOfBounds(InsertionRectangle rect, out double maxLeft)

@@ -71,6 +71,7 @@ namespace TordaVex.Helpers
                 _itemsToCopy.Add(Clone(rect));
 
             CollectionCopy = true;
+            LastAction = CloneAction.Copy;
         }
 
         public static void Copy(InsertionRectangle item)

@@ -63,9 +63,9 @@ namespace TordaVex.Helpers
         public static bool AreGroup(IEnumerable<DocScanFx_Form_Editor.UserControls.InsertionRectangle> items)
         {
             var groups = items.Select(i => i.FormItem as IGroupable);
-            var gid = groups.First().GroupId;
+            var gid = groups.First()?.GroupId;
             
-            return groups.All(g => g.GroupId == gid && !string.IsNullOrEmpty(g.GroupId));
+            return groups.All(g => g != null && g.GroupId == gid && !string.IsNullOrEmpty(g.GroupId));
         }
     }
 }

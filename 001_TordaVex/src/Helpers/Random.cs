@@ -20,7 +20,7 @@ namespace TordaVex.Helpers
 
         private static byte GetRandomByte()
         {
-            return (byte)rnd.Next(0, 255);
+            return (byte)rnd.Next(0, 256);
         }
     }
 }

@@ -25,15 +25,16 @@ namespace TordaVex.UserControls
                 || !doubleType.IsAssignableFrom(values[0].GetType()) || !doubleType.IsAssignableFrom(values[1].GetType()) || !doubleType.IsAssignableFrom(values[2].GetType()))
                 return DependencyProperty.UnsetValue;
 
+            var actualWidth = (double)values[0];
             var headerWidth = (double)values[1];
             var actualHeight = (double)values[2];
 
-            Grid maskGrid = new() { Width = headerWidth, Height = actualHeight };
+            Grid maskGrid = new() { Width = actualWidth, Height = actualHeight };
 
             maskGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-            // The side columns share the remaining 20 units, so headerWidth 100 gives columns of
-            // 10, 80 and 10. A headerWidth below 20 makes a negative GridLength, which throws.
-            maskGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(headerWidth - 20) });
+            // The side columns share the rest of the frame, so a frame 200 wide with headerWidth 100
+            // gives columns of 60, 80 and 60. A headerWidth below 20 cuts no gap.
+            maskGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(Math.Max(headerWidth - 20, 0)) });
             maskGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
             // Only the upper half of the middle column is cut. With actualHeight 30, the cut is 15

@@ -60,7 +60,8 @@ namespace TordaVex.UserControls
             {
                 // 从外部设置值时，验证 有效性
                 textBox.Text = value ?? string.Empty;
-                if (!IsValidHexCode)
+                // TextChanged puts back the last valid text when the value is invalid.
+                if (textBox.Text != (value ?? string.Empty))
                 {
                     // 无效的逻辑处理 
                     NotifyInvalidInput();
@@ -98,7 +99,7 @@ namespace TordaVex.UserControls
                         return false;
 
                     var parts = text.Split(',');
-                    if (!int.TryParse(parts[1], out var rgbBit) || rgbBit > 99 || rgbBit < 1)
+                    if (parts.Length != 2 || !int.TryParse(parts[1], out var rgbBit) || rgbBit > 99 || rgbBit < 1)
                         return false;
 
                     return CanParseHex(parts[0]);

@@ -16,6 +16,7 @@ namespace TordaVex.Windows {
     private readonly Dictionary<TabIndexInfo, InsertionRectangle> itemsDic;
     private readonly ObservableCollection<TabIndexInfo> infosCollection;
     private int manualOrder_currentTabIndex = -1;
+    private int manualOrder_endTabIndex = -1;
 
     public OrderTabIndexWindow( IEnumerable<InsertionRectangle> formItems, SelectedItemsList selectedList) {
       InitializeComponent();
@@ -71,7 +72,8 @@ namespace TordaVex.Windows {
     }
 
     private void TitleBarBorder_MouseDown(object sender, MouseButtonEventArgs e) {
-      DragMove();
+      if (e.ChangedButton == MouseButton.Left)
+        DragMove();
     }
 
     private void AutoReorderButton_Click(object sender, RoutedEventArgs e) {
@@ -177,6 +179,7 @@ namespace TordaVex.Windows {
       // Numbering restarts at the selected field's index.
       var index = infosCollection.IndexOf(firstItemInfo);
       manualOrder_currentTabIndex = firstItemInfo.Index;
+      manualOrder_endTabIndex = manualOrder_currentTabIndex + formItems.Count() - index;
 
       for (int i = index; i < formItems.Count(); i++) {
         var item = itemsDic[infosCollection[i]];
@@ -202,9 +205,9 @@ namespace TordaVex.Windows {
       // Handled stops the click from also selecting or dragging the field.
       e.Handled = true;
 
-      // With 5 fields, starting at index 3, clicks assign 3, 4 and 5, and the counter reaches 6.
-      // Only then is the list re-sorted.
-      if (manualOrder_currentTabIndex == formItems.Count() + 1) {
+      // With 5 fields, starting at the third with index 3, clicks assign 3, 4 and 5, and the
+      // counter reaches the end index 6. Only then is the list re-sorted.
+      if (manualOrder_currentTabIndex == manualOrder_endTabIndex) {
         ReorderCollection();
         EnableAutoReorder();
       }
@@ -266,11 +269,12 @@ namespace TordaVex.Windows {
     }
 
     private void rootWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e) {
-      // The selected list outlives this window, so the handler is detached and the fields' display
-      // and locks are reset.
+      // The selected list outlives this window, so the handler is detached and the fields' display,
+      // locks and waiting manual-order clicks are reset.
       selectedList.SelectionChanged -= SelectedList_SelectionChanged;
 
       foreach (var item in formItems) {
+        item.PreviewMouseDown -= Item_MouseDown;
         item.HideTabIndex();
         item.IsSelected = false;
         item.UnlockManualOrder();

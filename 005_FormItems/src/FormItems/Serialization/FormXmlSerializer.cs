@@ -193,8 +193,9 @@ namespace FormItems.Serialization
                     writer.WriteAttributeString("GroupId", groupableItem.GroupId);
                 }
 
-                // Group conflicts are tracked only when the item's control is a CheckedBox.
-                if (item.FormItem is CheckedBox content)
+                // Group conflicts are tracked only for checked boxes, which are written as
+                // CheckedBox whatever their control type.
+                if (item.FormItem is ICheckBox content && content.IsChecked)
                 {
                     if (groupableItem.IsGrouped)
                     {
@@ -217,7 +218,7 @@ namespace FormItems.Serialization
                         }
                         else
                         {
-                            var value = item.FormItem is CheckedBox;
+                            var value = content.IsChecked;
                             groupsDic.Add(groupableItem.GroupId, value);
                         }
                     }

@@ -101,9 +101,11 @@ namespace TordaVex.Helpers {
 		private static void onPreviewTextInput(object sender, TextCompositionEventArgs args) {
 			ITextInputMode textbox = (ITextInputMode)sender;
 
-			// The candidate is the typed text appended to the end, whatever the caret or
-			// selection: "12" plus "3" is checked as "123".
+			// The candidate is the text with the typed text in place of the selection, at the
+			// caret: "12" with the caret at the start plus "-" is checked as "-12".
 			string newText = textbox.Text + args.Text;
+			if (args.OriginalSource is TextBox input)
+				newText = input.Text.Remove(input.SelectionStart, input.SelectionLength).Insert(input.SelectionStart, args.Text);
 			// Marking the event handled drops the keystroke, so rejected characters never reach
 			// the text.
 			args.Handled = !isTextValidOnRule(newText, textbox.InputMode);
