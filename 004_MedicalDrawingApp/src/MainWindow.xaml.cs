@@ -437,7 +437,6 @@ namespace MedicalDrawingApp
                 undo.Push(shape);
             }
             AddResizeText();
-            inkCanvas.IsHitTestVisible = true;
         }
 
         private void AddResizeText()

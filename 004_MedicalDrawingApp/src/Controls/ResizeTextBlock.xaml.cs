@@ -21,12 +21,15 @@ namespace MedicalDrawingApp.Controls
         private TextBox _textBox;
         private TextBlock _textBlock;
 
+        /// <summary>
+        /// The text box holds the text sealed or not; Seal copies it into the text block.
+        /// </summary>
         public string Text
         {
-            get => _textBlock.Text;
+            get => _textBox.Text;
             set {
-                if (_textBlock == null) _textBlock = new TextBlock();
-                _textBlock.Text = value;
+                _textBox.Text = value;
+                if (_textBlock != null) _textBlock.Text = value;
             }
         }
 
@@ -273,9 +276,9 @@ namespace MedicalDrawingApp.Controls
         private void ResizeFromLeft(DragDeltaEventArgs e)
         {
             var newWidth = Width - e.HorizontalChange;
-            // Growing to the left shifts the box left as well, so the right-edge check only
+            // Growing to the left shifts the box left as well, so the left-edge check only
             // applies when the change is negative.
-            if (newWidth <= MinWidth || (e.HorizontalChange < 0 && IsWidthOffBorders(newWidth, e.HorizontalChange)))
+            if (newWidth <= MinWidth || (e.HorizontalChange < 0 && IsLeftOffBorders(Canvas.GetLeft(this) + e.HorizontalChange)))
                 return;
             // Left moves by the same amount the width shrinks, so the right edge stays put.
             Canvas.SetLeft(this, Canvas.GetLeft(this) + e.HorizontalChange);
@@ -287,7 +290,8 @@ namespace MedicalDrawingApp.Controls
             // The shrink is capped so the height never drops below MinHeight; dragging down gives
             // a negative delta, which grows the box.
             var delta = Math.Min(-e.VerticalChange, _textBox.ActualHeight - _textBox.MinHeight);
-            _textBox.Height -= delta;
+            // Height starts as NaN (auto), so the new height is taken from the laid-out one.
+            _textBox.Height = _textBox.ActualHeight - delta;
         }
 
         private void ResizeFromTop(DragDeltaEventArgs e)
@@ -295,7 +299,7 @@ namespace MedicalDrawingApp.Controls
             var delta = Math.Min(e.VerticalChange, _textBox.ActualHeight - _textBox.MinHeight);
             // Moves the inner grid, not this control, on the canvas.
             Canvas.SetTop(container, Canvas.GetTop(container) + delta);
-            _textBox.Height -= delta;
+            _textBox.Height = _textBox.ActualHeight - delta;
         }
 
         public void Seal()

@@ -72,9 +72,9 @@ namespace MedicalDrawingApp.Controls
         {
             var width = _shape.Width + e.HorizontalChange;
             // With Shift held and a ratio given, height follows width: ratio 2 and width 200 give
-            // height 100, and the vertical drag is ignored.
+            // height 100, and the vertical drag is ignored. The bottom edge moves by the height change.
             var height = ShouldKeepAspectRatio ? width / _aspectRatio.Value : _shape.Height + e.VerticalChange;
-            SetWidthAndHeight(width, height, e.HorizontalChange, e.VerticalChange, out _, out _);
+            SetWidthAndHeight(width, height, e.HorizontalChange, height - _shape.Height, out _, out _);
             CenterMoveThumb();
         }
 
@@ -82,7 +82,7 @@ namespace MedicalDrawingApp.Controls
         {
             var width = _shape.Width - e.HorizontalChange;
             var height = ShouldKeepAspectRatio ? width / _aspectRatio.Value : _shape.Height + e.VerticalChange;
-            SetWidthAndHeight(width, height, e.HorizontalChange, e.VerticalChange, out var widthReSized, out _);
+            SetWidthAndHeight(width, height, e.HorizontalChange, height - _shape.Height, out var widthReSized, out _);
             
             // The left edge only moves when the width was accepted; moving it after a refused
             // resize would shift the shape without shrinking it.
@@ -100,8 +100,10 @@ namespace MedicalDrawingApp.Controls
         {
             var width = _shape.Width - e.HorizontalChange;
             var height = ShouldKeepAspectRatio ? width / _aspectRatio.Value : _shape.Height - e.VerticalChange;
+            // The top edge moves by the height change, which is the vertical drag only without a kept ratio.
+            var dy = _shape.Height - height;
             
-            SetWidthAndHeight(width, height, e.HorizontalChange, e.VerticalChange, out var widthReSized, out var heightReSized);
+            SetWidthAndHeight(width, height, e.HorizontalChange, dy, out var widthReSized, out var heightReSized);
             
             if (widthReSized)
             {
@@ -114,7 +116,7 @@ namespace MedicalDrawingApp.Controls
             if (heightReSized)
             {
                 var top = GetTop(this);
-                var edit = top + e.VerticalChange;
+                var edit = top + dy;
                 SetTop(this, edit);
             }
 
@@ -125,13 +127,14 @@ namespace MedicalDrawingApp.Controls
         {
             var width = _shape.Width + e.HorizontalChange;
             var height = ShouldKeepAspectRatio ? width / _aspectRatio.Value : _shape.Height - e.VerticalChange;
+            var dy = _shape.Height - height;
             
-            SetWidthAndHeight(width, height, e.HorizontalChange, e.VerticalChange, out _, out var heightReSized);
+            SetWidthAndHeight(width, height, e.HorizontalChange, dy, out _, out var heightReSized);
 
             if (heightReSized)
             {
                 var top = GetTop(this);
-                var edit = top + e.VerticalChange;
+                var edit = top + dy;
                 SetTop(this, edit);
             }
             CenterMoveThumb();

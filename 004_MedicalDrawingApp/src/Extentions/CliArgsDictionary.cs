@@ -12,9 +12,9 @@ namespace MedicalDrawingApp.Extentions
             for (int i = 1; i < args.Length; i++)
             {
                 var arg = args[i];
-                // An argument without '=' makes props[1] throw; any extra '=' cuts the value
-                // short. A repeated key makes Add throw.
-                var props = arg.Split('=');
+                // An argument without '=' makes props[1] throw; any extra '=' stays in the value.
+                // A repeated key makes Add throw.
+                var props = arg.Split(new[] { '=' }, 2);
 
                 Add(props[0], props[1]);
             }

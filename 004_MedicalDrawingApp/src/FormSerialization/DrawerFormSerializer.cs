@@ -255,11 +255,11 @@ namespace MedicalDrawingApp.FormSerialization
             {
                 if (line.IsDashed())
                 {
-                    tool = DrawingTool.Line;
+                    tool = DrawingTool.DashedLine;
                 }
                 else
                 {
-                    tool = DrawingTool.DashedLine;
+                    tool = DrawingTool.Line;
                 }
             }
             else if (shape is System.Windows.Shapes.Rectangle rect)
@@ -423,11 +423,10 @@ namespace MedicalDrawingApp.FormSerialization
             var sb = new StringBuilder();
             foreach (var point in s.StylusPoints)
             {
+                // The separator goes before every point but the first, so a point equal to the
+                // last one is still kept apart.
+                if (sb.Length > 0) sb.Append("|");
                 sb.Append($"{Math.Round(point.X, 2)},{Math.Round(point.Y, 2)}");
-
-                // Last() runs over the whole collection for every point, and the comparison is by
-                // value, so an earlier point equal to the last one gets no separator.
-                if (point != s.StylusPoints.Last()) sb.Append("|");
             }
             return sb.ToString();
         }

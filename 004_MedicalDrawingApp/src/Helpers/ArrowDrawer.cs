@@ -180,7 +180,7 @@ namespace MedicalDrawingApp.Helpers
         {
             bool xlower = p2.X < p1.X;
             bool ylower = p2.Y < p1.Y;
-            bool fourth = ylower && p2.X > p1.X;
+            bool fourth = ylower && p2.X >= p1.X;
 
             Point p2altered = new Point(p2.X, p1.Y);
 

@@ -22,9 +22,8 @@ namespace MedicalDrawingApp.Helpers
                 ex = ex.InnerException;
             }
 
-            // WriteAllText replaces the file, so a second crash on the same day overwrites the
-            // first log.
-            File.WriteAllText(fileName, sb.ToString());
+            // AppendAllText keeps earlier crashes of the same day in the file.
+            File.AppendAllText(fileName, sb.ToString());
         }
     }
 }

@@ -26,9 +26,8 @@ namespace MedicalDrawingApp.Helpers
         // 2 --> Counterclockwise
         private static int orientation(Point p, Point q, Point r)
         {
-            // The cast to int truncates, so small non-zero cross products count as collinear.
-            int val = (int)((q.Y - p.Y) * (r.X - q.X) -
-                            (q.X - p.X) * (r.Y - q.Y));
+            double val = (q.Y - p.Y) * (r.X - q.X) -
+                         (q.X - p.X) * (r.Y - q.Y);
 
             if (val == 0)
                 return 0; // collinear

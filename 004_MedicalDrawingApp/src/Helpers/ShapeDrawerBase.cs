@@ -110,9 +110,9 @@ namespace MedicalDrawingApp.Helpers
 
         public virtual void EndDrawing()
         {
-            // This restores the cursor saved by BeginDrawing. If drawing never began, that value
-            // is null.
-            if (_drawingCursor != null)
+            // This restores the cursor saved by BeginDrawing, only while the drawing cursor is
+            // shown, so the first BeginDrawing keeps the canvas's own cursor.
+            if (_drawingCursor != null && _canvas.Cursor == _drawingCursor)
                 _canvas.Cursor = _tempCursor;
 
             UnsubscribeToCanvasEvents();
@@ -177,6 +177,10 @@ namespace MedicalDrawingApp.Helpers
         /// </summary>
         private void Canvas_MouseDown(object sender, MouseButtonEventArgs e)
         {
+            // A release outside the canvas never reached Canvas_MouseUp, so that shape is dropped.
+            if (_mouseDown)
+                _canvas.Children.Remove(ShapeBeingDrawn);
+
             _clickPoint = e.GetPosition(_canvas);
             _mouseDown = true;
 

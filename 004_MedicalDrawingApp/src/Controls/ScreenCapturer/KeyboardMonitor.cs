@@ -22,7 +22,8 @@ namespace MedicalDrawingApp.Controls.ScreenCapturer
 
         public IntPtr KeyboardHookProc(int code, IntPtr wParam, IntPtr lParam)
         {
-            uint state = (uint)(int)lParam;
+            // Through long, as lParam is 64 bits wide in a 64-bit process and bit 31 is then no sign.
+            uint state = (uint)(long)lParam;
 
             // Bit 31 of lParam is the key-transition flag for WH_KEYBOARD; it is set on key
             // release, so KeyDown is raised when the key comes up.
@@ -46,9 +47,9 @@ namespace MedicalDrawingApp.Controls.ScreenCapturer
 
         public void Start()
         {
-            IntPtr hInstance = NativeMethods.LoadLibrary("User32");
-            // Thread id 0 installs the hook for all threads on the desktop.
-            hhook = NativeMethods.SetWindowsHookExA(2/*WH_KEYBOARD*/, this.hookProc, hInstance, 0);
+            // The hook watches this thread, which runs the capture windows; a hook for the whole
+            // desktop would need its procedure in a native DLL.
+            hhook = NativeMethods.SetWindowsHookExA(2/*WH_KEYBOARD*/, this.hookProc, IntPtr.Zero, NativeMethods.GetCurrentThreadId());
         }
 
         public void Stop()

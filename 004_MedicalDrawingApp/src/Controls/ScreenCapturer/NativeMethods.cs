@@ -27,6 +27,9 @@ namespace MedicalDrawingApp.Controls.ScreenCapturer
             [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.FunctionPtr)]HookProc lpfn,
             IntPtr hInstance, uint dwThreadId);
 
+        [System.Runtime.InteropServices.DllImport("kernel32.dll")]
+        public static extern uint GetCurrentThreadId();
+
         [System.Runtime.InteropServices.DllImport("User32.dll")]
         public static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
 

@@ -24,12 +24,12 @@ namespace MedicalDrawingApp.Controls.ScreenCapturer
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // A value that is not a double gives boxed int 0, not a double.
+            // A value that is not a double gives 0.0, still a double for the target.
             if (value is double val)
             {
                 return val + Offset;
             }
-            else return 0;
+            else return 0.0;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
