@@ -40,7 +40,7 @@ namespace ImageToMultiFrameDicomConverter.Core.Services
             // Absent options give null rather than throwing.
             if (!_argsDic.ContainsKey(argKey)) return null;
 
-            return _argsDic[argKey].ToString();
+            return _argsDic[argKey];
         }
 
         public Nullable<int> GetIntegerValue(T argKey)
@@ -99,8 +99,7 @@ namespace ImageToMultiFrameDicomConverter.Core.Services
                 String argName = _dashedParameters ? splitedParams[0].Substring(1) : splitedParams[0];
                 // Name matching ignores case; a name that is not a member of T throws instead of
                 // being skipped.
-                var parseResult = Enum.TryParse(argName, true, out T argEnum);
-                if (!parseResult)
+                if (!Enum.TryParse(argName, true, out T argEnum))
                     throw new ArgumentOutOfRangeException(splitedParams[0]);
 
                 // Each argument must hold a separator, or index 1 is out of range; only the part

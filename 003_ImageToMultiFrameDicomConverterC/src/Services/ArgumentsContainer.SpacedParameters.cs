@@ -13,8 +13,7 @@ namespace ImageToMultiFrameDicomConverter.Core.Services
             {
                 // Name matching ignores case; a name that is not a member of T throws instead of
                 // being skipped.
-                var parseResult = Enum.TryParse(args[i], true, out T argEnum);
-                if (!parseResult)
+                if (!Enum.TryParse(args[i], true, out T argEnum))
                     throw new ArgumentOutOfRangeException(args[i]);
 
                 // A name given last has no value, so index i + 1 is out of range. A repeated name
