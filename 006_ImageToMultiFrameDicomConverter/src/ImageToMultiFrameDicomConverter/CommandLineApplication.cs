@@ -28,7 +28,7 @@ namespace ImageToMultiFrameDicomConverter
         /// Share of available RAM that buffered frames may use. It applies when -SafetyMargin is
         /// absent.
         /// </summary>
-        public const double DefautlSafetyMargin = 0.7;
+        public const double DefaultSafetyMargin = 0.7;
         private readonly ArgumentsContainer<ConverterArgument> _argsContainer;
         private string _inputFolderPath;
         private string _outputFilePath;
@@ -158,7 +158,7 @@ namespace ImageToMultiFrameDicomConverter
         /// </summary>
         private BufferingSpace GetBufferingSpace(long singleFrameSizeInBytes, int framesCount)
         {
-            var safetyMargin = _safetyMargin ?? DefautlSafetyMargin;
+            var safetyMargin = _safetyMargin ?? DefaultSafetyMargin;
             // Any margin outside (0, 1], including 0, forces disk buffering. Program's
             // out-of-memory hint relies on this.
             var safetyMarginIsValid = safetyMargin > 0.0 && safetyMargin <= 1.0;
@@ -236,9 +236,9 @@ namespace ImageToMultiFrameDicomConverter
             {
                 var savedBytes = fullSize - remainingSize;
 
-                var pathOfSavedFile = Convert.ToDouble(savedBytes) / fullSize;
+                var savedFraction = Convert.ToDouble(savedBytes) / fullSize;
 
-                var output = $"Saving file ({Math.Round(pathOfSavedFile * 100)}%)";
+                var output = $"Saving file ({Math.Round(savedFraction * 100)}%)";
                 Console.Write(output);
                 Console.CursorLeft = 0;
             }
@@ -249,8 +249,7 @@ namespace ImageToMultiFrameDicomConverter
             try
             {
                 Console.WriteLine();
-                var encoded = file.Clone(transferSyntax, null, OnNewFrameEncoded);
-                return encoded;
+                return file.Clone(transferSyntax, null, OnNewFrameEncoded);
             }
             catch (Exception ex)
             {
@@ -347,7 +346,7 @@ namespace ImageToMultiFrameDicomConverter
             {
                 var rectangle = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
 
-                // get a pointer to the bitmap's underlying memory buffer buffer
+                // get a pointer to the bitmap's underlying memory buffer
                 bitmapData = bitmap.LockBits(rectangle, ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
 
                 // Stride can exceed Width * 3 because GDI+ pads rows to 4 bytes. Copying row by
@@ -408,7 +407,7 @@ namespace ImageToMultiFrameDicomConverter
             _transferSyntaxUid = _argsContainer.GetValue(ConverterArgument.TransferSyntaxUid);
 
             // A blank UID is treated like an absent one, which means uncompressed output.
-            if (string.IsNullOrEmpty(_transferSyntaxUid) || string.IsNullOrWhiteSpace(_transferSyntaxUid))
+            if (string.IsNullOrWhiteSpace(_transferSyntaxUid))
             {
                 _transferSyntaxUid = null;
             }
