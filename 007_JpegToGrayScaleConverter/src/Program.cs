@@ -7,8 +7,8 @@ namespace JpegToGrayScaleConverter
     class Program
     {
         static Dictionary<string, string> argsDictionary = new Dictionary<string, string>();
-        static readonly string inputFieArgName = "-i";
-        static readonly string outputFieArgName = "-o";
+        static readonly string inputFileArgName = "-i";
+        static readonly string outputFileArgName = "-o";
         static readonly string helpArgName = "-h";
 
         static void Main(string[] args)
@@ -23,15 +23,13 @@ namespace JpegToGrayScaleConverter
             }
             else if (args.Length > 4)
             {
-                var error = "too much arguments were provided";
-                ShowErrorMessage(error);
+                ShowErrorMessage("too much arguments were provided");
 
                 Help();
             }
             else if (args.Length < 4)
             {
-                var error = "too few arguments were provided";
-                ShowErrorMessage(error);
+                ShowErrorMessage("too few arguments were provided");
 
                 Help();
             }
@@ -49,8 +47,8 @@ namespace JpegToGrayScaleConverter
         static void Help()
         {
             WriteLine("Arguments:");
-            WriteLine($"{inputFieArgName}: To specify the input image file path.");
-            WriteLine($"{outputFieArgName}: To specify the output image file path.");
+            WriteLine($"{inputFileArgName}: To specify the input image file path.");
+            WriteLine($"{outputFileArgName}: To specify the output image file path.");
 
             // Waits for Enter so the help text stays visible.
             Pause();
@@ -62,8 +60,8 @@ namespace JpegToGrayScaleConverter
             string outputFilePath;
             // The count check only guarantees four arguments. Flags other than -i and -o pass it
             // and are rejected here.
-            if (!argsDictionary.TryGetValue(inputFieArgName, out inputFilePath) ||
-                !argsDictionary.TryGetValue(outputFieArgName, out outputFilePath))
+            if (!argsDictionary.TryGetValue(inputFileArgName, out inputFilePath) ||
+                !argsDictionary.TryGetValue(outputFileArgName, out outputFilePath))
             {
                 ShowErrorMessage("both input and output file paths must be provided");
                 Help();
@@ -71,7 +69,7 @@ namespace JpegToGrayScaleConverter
             }
 
             if (!EnsureFileExists(inputFilePath)) return;
-            EnusreOutputPath(outputFilePath);
+            EnsureOutputPath(outputFilePath);
 
             var bitmap = new System.Drawing.Bitmap(inputFilePath);
             var converted = FreeImage.CreateFromBitmap(bitmap);
@@ -110,7 +108,7 @@ namespace JpegToGrayScaleConverter
             }
         }
 
-        static void EnusreOutputPath(string outFilePath)
+        static void EnsureOutputPath(string outFilePath)
         {
             var file = System.IO.Path.GetFileName(outFilePath);
             // Only the trailing file name is cut off, so a folder whose name holds it stays whole.
