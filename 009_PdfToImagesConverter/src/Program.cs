@@ -27,7 +27,7 @@ namespace PdfToImagesConverter
         /// These three are only set by the Ensure methods. Run depends on all of them being called
         /// first, or it would render with a zero size and a null name.
         /// </summary>
-        private static double outputSizeMulitplier;
+        private static double outputSizeMultiplier;
         private static string outputExtension;
         private static string outputBaseName;
 
@@ -50,8 +50,7 @@ namespace PdfToImagesConverter
                 // A key given last gets a null value, which later counts as "not specified".
                 var value = i + 1 < args.Length ? args[i + 1] : null;
 
-                var isSupported = argsContainer.IsSupportedArgKey(key);
-                if (!isSupported)
+                if (!argsContainer.IsSupportedArgKey(key))
                 {
                     WriteLine($"{args[i]} is an unknown argument", ConsoleColor.Red);
                     // An unknown key still uses up the next token as its value, so parsing stays
@@ -78,7 +77,7 @@ namespace PdfToImagesConverter
             if (!EnsureSizeMultiplier())
                 return;
 
-            // Run all args are valid or defulat to defaults
+            // Run all args are valid or fall back to defaults
             Run();
         }
         private static void Run()
@@ -97,7 +96,7 @@ namespace PdfToImagesConverter
                         // Page sizes are scaled by the multiplier and truncated to whole pixels.
                         // For example, a 612 x 792 page at 1.5 renders 918 x 1188. A small enough
                         // multiplier can truncate to 0.
-                        System.Drawing.Image image = document.Render(i, (int)(size.Width * outputSizeMulitplier), (int)(size.Height * outputSizeMulitplier), 1f, 1f, false);
+                        System.Drawing.Image image = document.Render(i, (int)(size.Width * outputSizeMultiplier), (int)(size.Height * outputSizeMultiplier), 1f, 1f, false);
         
                         // Page numbers are padded to three digits, so files sort in page order up
                         // to page 999. For example, page 7 with base "image" gives image007.png.
@@ -128,10 +127,10 @@ namespace PdfToImagesConverter
             Console.Write(argsContainer.destinationFolderArgKey + " or " + argsContainer.destinationFolderArgKeyAbbrv + ": ");
             Console.WriteLine("To specify the destination folder containing the PDF pages as images. [Required]");
             Console.WriteLine();
-            Console.Write(argsContainer.outputExtentionArgKey + " or " + argsContainer.outputExtentionArgKeyAbbrv + ": ");
+            Console.Write(argsContainer.outputExtensionArgKey + " or " + argsContainer.outputExtensionArgKeyAbbrv + ": ");
             Console.WriteLine("To specify the extension of the output images, only png and jpg are supported. [Optional, default is png]");
             Console.WriteLine();
-            Console.Write(argsContainer.resolutionArgKey + ": ");
+            Console.Write(argsContainer.sizeMultiplierArgKey + ": ");
             Console.WriteLine("To specify the multiplier of the ouput image size relative to the PDF page. [Optional, default is 1]");
             Console.WriteLine();
             Console.Write(argsContainer.baseNameArgKey + " or " + argsContainer.baseNameArgKeyAbbrv + ": ");
@@ -173,7 +172,7 @@ namespace PdfToImagesConverter
         /// </summary>
         private static bool IsValidFileName(string baseName)
         {
-            var doesContainIllegalCharachters = baseName.Contains('\\') ||
+            var containsIllegalCharacters = baseName.Contains('\\') ||
                                                 baseName.Contains('/') ||
                                                 baseName.Contains(':') ||
                                                 baseName.Contains('*') ||
@@ -184,7 +183,7 @@ namespace PdfToImagesConverter
                                                 baseName.Contains('>') ||
                                                 baseName.Contains('|');
 
-            return !doesContainIllegalCharachters;
+            return !containsIllegalCharacters;
         }
         private static bool EnsureSizeMultiplier()
         {
@@ -193,7 +192,7 @@ namespace PdfToImagesConverter
             if (sizeMultiplier is null)
             {
                 WriteLine($"Warning: Output size multiplier is not specified, the default is {defaultSizeMultiplier}.", ConsoleColor.Yellow);
-                outputSizeMulitplier = defaultSizeMultiplier;
+                outputSizeMultiplier = defaultSizeMultiplier;
                 return true;
             }
 
@@ -210,7 +209,7 @@ namespace PdfToImagesConverter
                     WriteLine("Fatal Error: Size multiplier must be greater than 0", ConsoleColor.Red);
                     return false;
                 }
-                outputSizeMulitplier = multiplier;
+                outputSizeMultiplier = multiplier;
                 return true;
             }
             catch (Exception ex)

@@ -16,15 +16,15 @@ namespace PdfToImagesConverter.Services
         public readonly string destinationFolderArgKeyAbbrv = "-dst";
         public readonly string baseNameArgKey = "-base_name";
         public readonly string baseNameArgKeyAbbrv = "-name";
-        public readonly string outputExtentionArgKey = "-extension";
-        public readonly string outputExtentionArgKeyAbbrv = "-ext";
-        public readonly string resolutionArgKey = "-mlp";
+        public readonly string outputExtensionArgKey = "-extension";
+        public readonly string outputExtensionArgKeyAbbrv = "-ext";
+        public readonly string sizeMultiplierArgKey = "-mlp";
 
         private string sourceFilePath = null;
         private string destinationFolderPath = null;
         private string baseName = null;
-        private string extention = null;
-        private string resolution = null;
+        private string extension = null;
+        private string sizeMultiplier = null;
 
         public string PdfFilePath
         {
@@ -51,14 +51,14 @@ namespace PdfToImagesConverter.Services
         {
             get
             {
-                return extention;
+                return extension;
             }
         }
         public string OutputSizeMultiplier
         {
             get
             {
-                return resolution;
+                return sizeMultiplier;
             }
         }
 
@@ -81,12 +81,12 @@ namespace PdfToImagesConverter.Services
                      key == baseNameArgKeyAbbrv)
                 baseName = value;
 
-            else if (key == outputExtentionArgKey ||
-                     key == outputExtentionArgKeyAbbrv)
-                extention = value;
+            else if (key == outputExtensionArgKey ||
+                     key == outputExtensionArgKeyAbbrv)
+                extension = value;
 
-            else if (key == resolutionArgKey)
-                resolution = value;
+            else if (key == sizeMultiplierArgKey)
+                sizeMultiplier = value;
 
         }
         /// <summary>
@@ -99,9 +99,9 @@ namespace PdfToImagesConverter.Services
                    key == sourceFileArgKeyAbbrv ||
                    key == baseNameArgKey ||
                    key == baseNameArgKeyAbbrv ||
-                   key == outputExtentionArgKey ||
-                   key == outputExtentionArgKeyAbbrv ||
-                   key == resolutionArgKey ||
+                   key == outputExtensionArgKey ||
+                   key == outputExtensionArgKeyAbbrv ||
+                   key == sizeMultiplierArgKey ||
                    key == destinationFolderArgKey ||
                    key == destinationFolderArgKeyAbbrv;
         }
