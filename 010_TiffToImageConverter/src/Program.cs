@@ -35,11 +35,9 @@ namespace TiffToImageConverter
                 string key = args[i];
                 string value = i + 1 < args.Length ? args[i + 1] : null;
 
-                var supported = argsContainer.IsSupportedArgKey(key);
-
                 // An unknown key still consumes the next token as its value, so "-x a -src f"
                 // skips "a" and still reads "-src f".
-                if (!supported){
+                if (!argsContainer.IsSupportedArgKey(key)){
                     WriteLine(args[i] +" is an unknown argument", ConsoleColor.Red);
                     continue;
                  } 
@@ -145,7 +143,7 @@ namespace TiffToImageConverter
             Console.WriteLine("To specify the destination folder containing the tif pages as images. [Required]");
             Console.WriteLine();
 
-            Console.Write($"{argsContainer.outputExtentionArgKey} or {argsContainer.outputExtentionArgKeyAbbrv}: ");
+            Console.Write($"{argsContainer.outputExtensionArgKey} or {argsContainer.outputExtensionArgKeyAbbrv}: ");
             Console.WriteLine("To specify the extension of the output images, only png and jpg are supported. [Optional, default is " + defaultOutputExtension + "]");
             Console.WriteLine();
 
@@ -181,7 +179,7 @@ namespace TiffToImageConverter
         /// </summary>
         static bool IsValidFileName(string baseName)
         {
-            bool valid = 
+            return
             !baseName.Contains('\\')
             && !baseName.Contains('/')
             && !baseName.Contains(':')
@@ -192,8 +190,6 @@ namespace TiffToImageConverter
             && !baseName.Contains('<')
             && !baseName.Contains('>')
             && !baseName.Contains('|');
-
-            return valid;
         }
 
         static void EnsureOutputFileExtension()
@@ -206,8 +202,7 @@ namespace TiffToImageConverter
             }
 
             outputExtension = defaultOutputExtension;
-            string text = "Warning: Output file extension is not specified, the default is " + outputExtension +".";
-            WriteLine(text, ConsoleColor.Yellow);
+            WriteLine("Warning: Output file extension is not specified, the default is " + outputExtension +".", ConsoleColor.Yellow);
         }
 
         static bool EnsureOutputFolder()

@@ -8,11 +8,11 @@ namespace TiffToImageConverter.Services
         public string TiffFilePath => sourceFilePath;
         public string DestinationFolderPath => destinationFolderPath;
         public string BaseName => baseName;
-        public string OutputImageExtension => extention;
+        public string OutputImageExtension => extension;
         /// <summary>
         /// Never set by Add and has no key, so it is always null.
         /// </summary>
-        public string OutputSizeMultiplier => resolution;
+        public string OutputSizeMultiplier => sizeMultiplier;
         
         public readonly string sourceFileArgKey = "-source";
         public readonly string sourceFileArgKeyAbbrv = "-src";
@@ -20,15 +20,15 @@ namespace TiffToImageConverter.Services
         public readonly string destinationFolderArgKeyAbbrv = "-dst";
         public readonly string baseNameArgKey = "-base_name";
         public readonly string baseNameArgKeyAbbrv = "-name";
-        public readonly string outputExtentionArgKey = "-extension";
-        public readonly string outputExtentionArgKeyAbbrv = "-ext";
+        public readonly string outputExtensionArgKey = "-extension";
+        public readonly string outputExtensionArgKeyAbbrv = "-ext";
 
 
         string sourceFilePath = null;
         string destinationFolderPath = null;
         string baseName = null;
-        string extention = null;
-        string resolution = null;
+        string extension = null;
+        string sizeMultiplier = null;
 
         /// <summary>
         /// A repeated key overwrites the earlier value, so the last occurrence wins. Keys are
@@ -42,8 +42,8 @@ namespace TiffToImageConverter.Services
                 destinationFolderPath = value;
             else if( key == baseNameArgKey || key == baseNameArgKeyAbbrv ) 
                 baseName = value;
-            else if( key == outputExtentionArgKey || key == outputExtentionArgKeyAbbrv ) 
-                extention = value;
+            else if( key == outputExtensionArgKey || key == outputExtensionArgKeyAbbrv ) 
+                extension = value;
         }
 
         /// <summary>
@@ -55,8 +55,8 @@ namespace TiffToImageConverter.Services
                 || key == sourceFileArgKeyAbbrv
                 || key == baseNameArgKey
                 || key == baseNameArgKeyAbbrv
-                || key == outputExtentionArgKey
-                || key == outputExtentionArgKeyAbbrv
+                || key == outputExtensionArgKey
+                || key == outputExtensionArgKeyAbbrv
                 || key == destinationFolderArgKey
                 || key == destinationFolderArgKeyAbbrv;
         }
