@@ -104,8 +104,7 @@ namespace LogView
             // Height.
             if (cliArgs.ContainsKey(widthArgName))
             {
-                int w = int.Parse(cliArgs[widthArgName]);
-                Width = w;
+                Width = int.Parse(cliArgs[widthArgName]);
             }
             else
             {
@@ -114,8 +113,7 @@ namespace LogView
 
             if (cliArgs.ContainsKey(heightArgName))
             {
-                int h = int.Parse(cliArgs[heightArgName]);
-                Height = h;
+                Height = int.Parse(cliArgs[heightArgName]);
             }
             else
             {
@@ -126,8 +124,7 @@ namespace LogView
             #region X and Y
             if (cliArgs.ContainsKey(xArgName))
             {
-                int x = int.Parse(cliArgs[xArgName]);
-                Left = x;
+                Left = int.Parse(cliArgs[xArgName]);
             }
             else
             {
@@ -136,8 +133,7 @@ namespace LogView
 
             if (cliArgs.ContainsKey(yArgName))
             {
-                int y = int.Parse(cliArgs[yArgName]);
-                Top = y;
+                Top = int.Parse(cliArgs[yArgName]);
             }
             else
             {
@@ -220,19 +216,17 @@ namespace LogView
             if (cliArgs.ContainsKey(alwaysOnTopArgName))
             {
                 alwaysOnTop = bool.Parse(cliArgs[alwaysOnTopArgName]);
-                alwayOnTopCheckBox.IsChecked = alwaysOnTop;
-                alwayOnTopCheckBox.IsChecked = alwaysOnTop;
+                alwaysOnTopCheckBox.IsChecked = alwaysOnTop;
             }
             else if (cliArgs.ContainsKey(alwaysOnTopArgNameAbbrv))
             {
                 alwaysOnTop = bool.Parse(cliArgs[alwaysOnTopArgNameAbbrv]);
-                alwayOnTopCheckBox.IsChecked = alwaysOnTop;
-                alwayOnTopCheckBox.IsChecked = alwaysOnTop;
+                alwaysOnTopCheckBox.IsChecked = alwaysOnTop;
             }
             else
             {
                 alwaysOnTop = false;
-                alwayOnTopCheckBox.IsChecked = alwaysOnTop;
+                alwaysOnTopCheckBox.IsChecked = alwaysOnTop;
             }
             #endregion
             #region FontSize
@@ -390,7 +384,7 @@ namespace LogView
             viewModel.StartIntervalReading();
         }
         /// <summary>
-        /// The name must match a Colors property exactly, including case.
+        /// The name is matched against the Colors properties ignoring case.
         /// </summary>
         private Color GetColorByName(string colorName)
         {

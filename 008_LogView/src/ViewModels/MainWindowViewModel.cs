@@ -26,7 +26,7 @@ namespace LogView.ViewModels
         private string filePath;
         private bool autoScroll;
         private long fileCursor;
-        private long lastFileLenght = 0;
+        private long lastFileLength = 0;
         private DateTime lastEditTime;
         #endregion
 
@@ -149,8 +149,7 @@ namespace LogView.ViewModels
         {
             try
             {
-                var isModified = IsFileModifed();
-                if (!isModified) return;
+                if (!IsFileModified()) return;
                 var text = ReadEntireFile();
                 // A change clears the list and reloads every line, so the selection and scroll
                 // position are reset.
@@ -165,17 +164,16 @@ namespace LogView.ViewModels
             byte[] buffer;
             using (var fs = File.OpenRead(FilePath))
             {
-                var isModified = IsFileModifed();
-                if (!isModified) return null;
+                if (!IsFileModified()) return null;
 
                 long newFileLength = fs.Length;
-                if (newFileLength <= lastFileLenght)
+                if (newFileLength <= lastFileLength)
                 {
                     Lines.Clear();
 
                     byte[] b = new byte[fs.Length];
                     fs.Read(b, 0, b.Length);
-                    lastFileLenght = fs.Length;
+                    lastFileLength = fs.Length;
                     fileCursor = fs.Length;
                     return Encoding.ASCII.GetString(b);
                 }
@@ -185,14 +183,14 @@ namespace LogView.ViewModels
                 fs.Seek(fileCursor, SeekOrigin.Begin);
                 fs.Read(buffer, 0, buffer.Length);
                 fileCursor = fs.Position;
-                lastFileLenght = newFileLength;
+                lastFileLength = newFileLength;
             }
             return Encoding.ASCII.GetString(buffer);
         }
         /// <summary>
         /// Any change in write time counts, including a time earlier than before.
         /// </summary>
-        private bool IsFileModifed()
+        private bool IsFileModified()
         {
             DateTime newModDate = File.GetLastWriteTime(FilePath);
             TimeSpan span = newModDate - lastEditTime;
