@@ -12,9 +12,7 @@ namespace TorroRen.Services
         {
             for (int i = 0; i < args.Length; i += 2)
             {
-                bool success = Enum.TryParse(args[i], true, out T type);
-
-                if (!success)
+                if (!Enum.TryParse(args[i], true, out T type))
                     throw new ArgumentOutOfRangeException(args[i]);
 
                 _argsDic.Add(type, args[i + 1]);
