@@ -56,7 +56,7 @@ namespace TorroRen
         {
             try
             {
-                ParseCliArguemnts();
+                ParseCliArguments();
             }
             catch (Exception ex)
             {
@@ -74,7 +74,7 @@ namespace TorroRen
             skipValueSelector.SelectedValue = _skip;
             // ImportButton_Click writes the settings to this path, so importing stays disabled
             // without one.
-            if (string.IsNullOrEmpty(_settingsFilePath) || string.IsNullOrWhiteSpace(_settingsFilePath))
+            if (string.IsNullOrWhiteSpace(_settingsFilePath))
                 importButton.IsEnabled = false;
 
             Left = _x;
@@ -119,10 +119,9 @@ namespace TorroRen
             {
                 if (_currentSettings == null || _currentSettings == Models.Settings.InvalidSettings)
                 {
-                    string msg = "Invalid settings file. Please pass a valid settings file or remove the -Output parameter to create a new one";
                     // Thrown before any await in this method, so it surfaces through Window_Loaded
                     // to the dispatcher handler.
-                    throw new Exception(msg);
+                    throw new Exception("Invalid settings file. Please pass a valid settings file or remove the -Output parameter to create a new one");
                 }
 
                 DisableControls();
@@ -189,7 +188,7 @@ namespace TorroRen
             videoTrimMarker.TrimEnd = settings.TrimEnd;
         }
 
-        private void ParseCliArguemnts()
+        private void ParseCliArguments()
         {
             // The first element is the executable path, not a user argument.
             string[] args = Environment.GetCommandLineArgs()
@@ -223,7 +222,7 @@ namespace TorroRen
             settings.WriteToFile(_settingsFilePath);
             Console.WriteLine("Settings file created at " + _settingsFilePath);
 
-            if (string.IsNullOrEmpty(_importImagePath) || string.IsNullOrWhiteSpace(_importImagePath))
+            if (string.IsNullOrWhiteSpace(_importImagePath))
             {
                 Dialog.ShowError("No -Image file path was specified", "Error");
                 return;

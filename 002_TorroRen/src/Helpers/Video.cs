@@ -8,9 +8,9 @@ namespace TorroRen.Helpers
     {
         public static double GetFrameRate(string videoFilePath)
         {
-            using (ShellFile filePath = ShellFile.FromFilePath(videoFilePath))
+            using (ShellFile shellFile = ShellFile.FromFilePath(videoFilePath))
             {
-                double frameRate = Convert.ToDouble(filePath.Properties.System.Video.FrameRate.Value);
+                double frameRate = Convert.ToDouble(shellFile.Properties.System.Video.FrameRate.Value);
                 // The shell reports the rate times 1000; dividing and rounding gives whole frames
                 // per second, so 29970 becomes 30.
                 return Math.Round(frameRate / 1000);
@@ -19,9 +19,9 @@ namespace TorroRen.Helpers
 
         public static TimeSpan GetDuration(string videoFilePath)
         {
-            using (ShellFile filePath = ShellFile.FromFilePath(videoFilePath))
+            using (ShellFile shellFile = ShellFile.FromFilePath(videoFilePath))
             {
-                ulong nano100 = filePath.Properties.System.Media.Duration.Value.Value;
+                ulong nano100 = shellFile.Properties.System.Media.Duration.Value.Value;
                 double ms = Convert100NanosecondsToMilliseconds(nano100);
                 return TimeSpan.FromMilliseconds(ms);
             }

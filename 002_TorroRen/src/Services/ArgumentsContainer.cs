@@ -52,7 +52,7 @@ namespace TorroRen.Services
         {
             if (!_argsDic.ContainsKey(argKey))
                 return null;
-            return _argsDic[argKey].ToString();
+            return _argsDic[argKey];
         }
 
         /// <summary>
@@ -119,9 +119,7 @@ namespace TorroRen.Services
                 // enum ignoring case.
                 string name = _dashedParameters ? splitArgs[0].Substring(1) : splitArgs[0];
 
-                bool success = Enum.TryParse(name, true, out T type);
-
-                if (!success)
+                if (!Enum.TryParse(name, true, out T type))
                     throw new ArgumentOutOfRangeException(splitArgs[0]);
 
                 _argsDic.Add(type, splitArgs[1]);

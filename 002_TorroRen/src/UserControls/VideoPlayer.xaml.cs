@@ -21,10 +21,10 @@ namespace TorroRen.UserControls
         /// Position that MediaElement_MediaOpened seeks to. Only the overload taking a time sets
         /// it, so the other overload reuses whatever was stored last (zero at first).
         /// </summary>
-        private TimeSpan tempAt = TimeSpan.FromSeconds(0);
+        private TimeSpan openedPosition = TimeSpan.FromSeconds(0);
 
         private readonly DispatcherTimer _hideButtonTimer;
-        private readonly DispatcherTimer _positonCheckTimer;
+        private readonly DispatcherTimer _positionCheckTimer;
         private bool _buttonFadingIn = false;
         private bool _positionFromPlayback = false;
 
@@ -39,12 +39,12 @@ namespace TorroRen.UserControls
                 Interval = TimeSpan.FromSeconds(1),
             };
 
-            _positonCheckTimer = new DispatcherTimer
+            _positionCheckTimer = new DispatcherTimer
             {
                 Interval = TimeSpan.FromMilliseconds(100),
             };
 
-            _positonCheckTimer.Tick += PositonCheckTimer_Tick;
+            _positionCheckTimer.Tick += PositionCheckTimer_Tick;
             _hideButtonTimer.Tick += HideButtonTimer_Tick;
         }
 
@@ -88,7 +88,7 @@ namespace TorroRen.UserControls
 
         public void SetVideoFilePath(string filePath, TimeSpan at)
         {
-            tempAt = at;
+            openedPosition = at;
             CurrentPosition = at;
             mediaElement.Source = new Uri(filePath, UriKind.RelativeOrAbsolute);
             VideoLength = Video.GetDuration(filePath);
@@ -101,7 +101,7 @@ namespace TorroRen.UserControls
         /// </summary>
         private async void MediaElement_MediaOpened(object sender, RoutedEventArgs e)
         {
-            mediaElement.Position = tempAt;
+            mediaElement.Position = openedPosition;
             await Task.Delay(50);
             mediaElement.Pause();
             mediaElement.MediaOpened -= MediaElement_MediaOpened;
@@ -121,7 +121,7 @@ namespace TorroRen.UserControls
         /// position into CurrentPosition every 100 ms; CurrentPositionChangedCallback does not
         /// seek back to it.
         /// </summary>
-        private void PositonCheckTimer_Tick(object sender, EventArgs e)
+        private void PositionCheckTimer_Tick(object sender, EventArgs e)
         {
             _positionFromPlayback = true;
             CurrentPosition = mediaElement.Position;
@@ -177,8 +177,8 @@ namespace TorroRen.UserControls
             var thisControl = (VideoPlayer)d;
             var newValue = (PlayerState)e.NewValue;
 
-            if (newValue == PlayerState.Playing) thisControl._positonCheckTimer.Start();
-            else thisControl._positonCheckTimer.Stop();
+            if (newValue == PlayerState.Playing) thisControl._positionCheckTimer.Start();
+            else thisControl._positionCheckTimer.Stop();
         }
 
         /// <summary>

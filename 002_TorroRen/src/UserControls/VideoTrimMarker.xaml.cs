@@ -16,7 +16,7 @@ namespace TorroRen.UserControls
         private const int MinimumTrimLength = 5;
 
         public static readonly DependencyProperty ActualVideoLengthProperty = DP.Register<TimeSpan?, VideoTrimMarker>("ActualVideoLength", ActualVideoLengthChangedHandler);
-        public static readonly DependencyProperty CurrentPlaybackPositionProperty = DP.Register<TimeSpan, VideoTrimMarker>("CurrentPlaybackPosition", CurrentPositionChagnedCallback);
+        public static readonly DependencyProperty CurrentPlaybackPositionProperty = DP.Register<TimeSpan, VideoTrimMarker>("CurrentPlaybackPosition", CurrentPositionChangedCallback);
         public static readonly DependencyProperty VideoPlayerProperty = DP.Register<VideoPlayer, VideoTrimMarker>("VideoPlayer", VideoPlayerChangedCallback);
 
         private bool _dragging = false;
@@ -55,14 +55,14 @@ namespace TorroRen.UserControls
             get
             {
                 var left = (double)trimStartThumb.GetValue(Canvas.LeftProperty);
-                var width1 = left + 22;
-                var percentage = width1 / canvas.ActualWidth;
+                var centre = left + 22;
+                var percentage = centre / canvas.ActualWidth;
                 return TimeSpan.FromSeconds(percentage * ActualVideoLength.Value.TotalSeconds);
             }
             set
             {
-                var width1 = TimeSpanToLeft(value);
-                trimStartThumb.SetLeft(width1 - 22);
+                var centre = TimeSpanToLeft(value);
+                trimStartThumb.SetLeft(centre - 22);
                 trimStartToolTip.Text = value.ToFormattedString();
                 SetTrimWidth();
             }
@@ -74,15 +74,15 @@ namespace TorroRen.UserControls
             // the centre is 300, so 75% of 60 s gives 45 s.
             get
             {
-                var offsetSum = trimEndThumb.GetRight();
-                var width2 = canvas.ActualWidth - offsetSum - 22;
-                var percentage = width2 / canvas.ActualWidth;
+                var right = trimEndThumb.GetRight();
+                var centre = canvas.ActualWidth - right - 22;
+                var percentage = centre / canvas.ActualWidth;
                 return TimeSpan.FromSeconds(percentage * ActualVideoLength.Value.TotalSeconds);
             }
             set
             {
-                var width2 = TimeSpanToLeft(value);
-                var right = canvas.ActualWidth - width2;
+                var centre = TimeSpanToLeft(value);
+                var right = canvas.ActualWidth - centre;
                 trimEndThumb.SetRight(right - 22);
                 trimEndToolTip.Text = value.ToFormattedString();
                 SetTrimWidth();
@@ -119,25 +119,25 @@ namespace TorroRen.UserControls
         /// </summary>
         private void TrimStartThumb_DragDelta(object sender, DragDeltaEventArgs e)
         {
-            var offsetSum = trimEndThumb.GetRight();
-            var offsetSum2 = trimStartThumb.GetLeft();
+            var right = trimEndThumb.GetRight();
+            var left = trimStartThumb.GetLeft();
 
             // calculate trim start in pixels
-            var width1 = offsetSum2 + e.HorizontalChange;
+            var newLeft = left + e.HorizontalChange;
 
             // calculate video width borders and boundaries - it shouldnt be smaller than 5 px
-            var distance = canvas.ActualWidth - width1 - offsetSum - 44; // 44 is thumb width (as we want trim markers not to overlap when sliding)
+            var distance = canvas.ActualWidth - newLeft - right - 44; // 44 is thumb width (as we want trim markers not to overlap when sliding)
 
-            if (width1 < -22 || (distance < 5 && e.HorizontalChange > 0))
+            if (newLeft < -22 || (distance < MinimumTrimLength && e.HorizontalChange > 0))
                 return;
 	
-            trimStartThumb.SetLeft(width1);
+            trimStartThumb.SetLeft(newLeft);
             SetTrimWidth();
 
             // check for overlapping playback marker
-            if (width1 + 22 > positionThumb.GetLeft())
+            if (newLeft + 22 > positionThumb.GetLeft())
             {
-                AdjustPositionThumb(width1 + 22);
+                AdjustPositionThumb(newLeft + 22);
             }
 
             SetThumbToolTip(trimStartThumb);
@@ -150,17 +150,17 @@ namespace TorroRen.UserControls
             var right = trimEndThumb.GetRight();
 
             // Right offset shrinks as the drag moves right, so the change is subtracted.
-            var width2 = right - e.HorizontalChange;
-            var distance = canvas.ActualWidth - width2 - left - 44; // 44 is thumb width (as we want trim markers not to overlap when sliding)
+            var newRight = right - e.HorizontalChange;
+            var distance = canvas.ActualWidth - newRight - left - 44; // 44 is thumb width (as we want trim markers not to overlap when sliding)
 
-            if (width2 < -22 || (distance < 5 && e.HorizontalChange < 0))
+            if (newRight < -22 || (distance < MinimumTrimLength && e.HorizontalChange < 0))
                 return;
 
-            trimEndThumb.SetRight(width2);
+            trimEndThumb.SetRight(newRight);
             SetTrimWidth();
 
             // check for overlapping playback marker
-            if (canvas.ActualWidth - width2 - 22 < positionThumb.GetLeft())
+            if (canvas.ActualWidth - newRight - 22 < positionThumb.GetLeft())
             {
                 AdjustPositionThumb(left + trimLengthRect.Width + 22);
             }
@@ -169,7 +169,7 @@ namespace TorroRen.UserControls
         }
 
         /// <summary>
-        /// _dragging stops CurrentPositionChagnedCallback from repositioning the thumb while this
+        /// _dragging stops CurrentPositionChangedCallback from repositioning the thumb while this
         /// drag writes the position. Steps that would leave the range between the trim centres are
         /// ignored.
         /// </summary>
@@ -177,15 +177,13 @@ namespace TorroRen.UserControls
         {
             _dragging = true;
 
-            var width = positionThumb.GetLeft() + e.HorizontalChange;
+            var newLeft = positionThumb.GetLeft() + e.HorizontalChange;
             var left = trimStartThumb.GetLeft() + 22;
             var right = canvas.ActualWidth - trimEndThumb.GetRight() - 22;
 
-            var hasAllowedPosition = width >= left && width <= right;
-
-            if (hasAllowedPosition)
+            if (newLeft >= left && newLeft <= right)
             {
-                AdjustPositionThumb(width);
+                AdjustPositionThumb(newLeft);
             }
 
             _dragging = false;
@@ -200,30 +198,30 @@ namespace TorroRen.UserControls
         /// </summary>
         private void SetTrimWidth()
         {
-            var offsetSum = trimEndThumb.GetRight();
-            var offsetSum2 = trimStartThumb.GetLeft();
+            var right = trimEndThumb.GetRight();
+            var left = trimStartThumb.GetLeft();
 
-            trimLengthRect.SetLeft(offsetSum2 + 22);
-            trimLengthRect.Width = canvas.ActualWidth - offsetSum2 - offsetSum - 44;
+            trimLengthRect.SetLeft(left + 22);
+            trimLengthRect.Width = canvas.ActualWidth - left - right - 44;
         }
 
         private void SetThumbToolTip(Thumb thumb)
         {
-            double offsetSum;
+            double left;
             if (thumb == trimEndThumb)
             {
                 var right = (double)thumb.GetValue(Canvas.RightProperty);
                 // Canvas width - Right - 44 is the end thumb's left edge, so + 22 below gives its
                 // centre, as for the start thumb.
-                offsetSum = canvas.ActualWidth - right - 44;
+                left = canvas.ActualWidth - right - 44;
             }
             else
             {
-                offsetSum = (double)thumb.GetValue(Canvas.LeftProperty);
+                left = (double)thumb.GetValue(Canvas.LeftProperty);
             }
 
-            var width1 = offsetSum + 22;
-            var percentage = width1 / canvas.ActualWidth;
+            var centre = left + 22;
+            var percentage = centre / canvas.ActualWidth;
             var seconds = percentage * ActualVideoLength.Value.TotalSeconds;
             var timeSpan = TimeSpan.FromSeconds(seconds);
             var tooltip = (TextBlock)thumb.Tag;
@@ -279,7 +277,7 @@ namespace TorroRen.UserControls
         /// Converts seconds to pixels, e.g. 30 s of 60 s on 400 px is 200. Past TrimEnd the player
         /// is paused and the thumb stays put; this requires VideoPlayer to be set.
         /// </summary>
-        private static void CurrentPositionChagnedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void CurrentPositionChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var control = (VideoTrimMarker)d;
 
@@ -339,8 +337,8 @@ namespace TorroRen.UserControls
         {
             var totalSeconds = time.TotalSeconds;
             var seconds = ActualVideoLength.Value.TotalSeconds;
-            var p = totalSeconds / seconds;
-            return p * canvas.ActualWidth;
+            var percentage = totalSeconds / seconds;
+            return percentage * canvas.ActualWidth;
         }
     }
 }

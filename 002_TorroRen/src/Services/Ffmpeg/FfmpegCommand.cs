@@ -9,7 +9,7 @@ namespace TorroRen.Services.Ffmpeg
     public abstract class FfmpegCommand : IDisposable
     {
         private Process ffmpegProcess = null;
-        private FfmpegLogWindow wnd;
+        private FfmpegLogWindow logWindow;
 
         protected abstract string BuildArguments();
 
@@ -53,11 +53,11 @@ namespace TorroRen.Services.Ffmpeg
 
             if (ShowLogWindow)
             {
-                wnd = new FfmpegLogWindow
+                logWindow = new FfmpegLogWindow
                 {
                     Title = startInfo.Arguments
                 };
-                wnd.Show();
+                logWindow.Show();
             }
 
             ffmpegProcess.BeginOutputReadLine();
@@ -93,11 +93,11 @@ namespace TorroRen.Services.Ffmpeg
 
             if (ShowLogWindow)
             {
-                wnd = new FfmpegLogWindow
+                logWindow = new FfmpegLogWindow
                 {
                     Title = startInfo.Arguments
                 };
-                wnd.Show();
+                logWindow.Show();
             }
 
             ffmpegProcess.BeginOutputReadLine();
@@ -157,11 +157,11 @@ namespace TorroRen.Services.Ffmpeg
         /// </summary>
         private void Process_ErrorDataReceived(object sender, DataReceivedEventArgs e)
         {
-            if(wnd != null)
+            if(logWindow != null)
             {
-                wnd.Dispatcher.InvokeAsync(() =>
+                logWindow.Dispatcher.InvokeAsync(() =>
                 {
-                    wnd.AppendErrorLine(e.Data);
+                    logWindow.AppendErrorLine(e.Data);
                 });
             }
             OnNewErrorLine(e.Data);
@@ -169,11 +169,11 @@ namespace TorroRen.Services.Ffmpeg
 
         private void Process_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
-            if (wnd != null)
+            if (logWindow != null)
             {
-                wnd.Dispatcher.InvokeAsync(() =>
+                logWindow.Dispatcher.InvokeAsync(() =>
                 {
-                    wnd.AppendOutputLine(e.Data);
+                    logWindow.AppendOutputLine(e.Data);
                 });
             }
             OnNewOutputLine(e.Data);
