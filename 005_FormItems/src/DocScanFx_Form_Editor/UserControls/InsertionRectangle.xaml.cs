@@ -32,7 +32,7 @@ namespace DocScanFx_Form_Editor.UserControls
         private Point? _lastMoveMousePosition = null;
         private Size _lastCustomSize = new Size();
         private readonly Panel parentPanel;
-        private bool _IsSelected;
+        private bool _isSelected;
         private readonly List<ItemSizePreset> _sizePresets = new List<ItemSizePreset>()
         {
             ItemSizePreset.Custom,
@@ -51,11 +51,11 @@ namespace DocScanFx_Form_Editor.UserControls
 
         private const double selectedStrokeThickness = 4;
 
-        private const double fadedSozeTipOpacity = 0.05;
+        private const double fadedSizeTipOpacity = 0.05;
 
         public static readonly DependencyProperty AreaHeightProperty = DP.Register<double, InsertionRectangle>(nameof(AreaHeight));
 
-        public static readonly DependencyProperty AreaWidthProperty = DP.Register<double, InsertionRectangle>(nameof(AreaWidth), new PropertyChangedCallback(WidhtChangedCallback));
+        public static readonly DependencyProperty AreaWidthProperty = DP.Register<double, InsertionRectangle>(nameof(AreaWidth), new PropertyChangedCallback(WidthChangedCallback));
 
         public static readonly DependencyProperty SizePresetProperty = DP.Register<ItemSizePreset, InsertionRectangle>(nameof(SizePreset), new PropertyChangedCallback(PresetChangedCallback));
 
@@ -65,29 +65,29 @@ namespace DocScanFx_Form_Editor.UserControls
         /// <summary>
         /// Initializes a new instance of <see cref="InsertionRectangle"/>
         /// </summary>
-        /// <param name="initalPoint">Initial position on screen.</param>
+        /// <param name="initialPoint">Initial position on screen.</param>
         /// <param name="parentPanel">Parent <see cref="Panel"/> the rectangle is to draw on.</param>
         /// <param name="formItemType">Type of the <see cref="IFormItem"/> the rectangle represents. Used to identify item constraints.</param>
         /// <exception cref="ArgumentException">formItemType is not a <see cref="IFormItem"/></exception>
-        public InsertionRectangle(Point initalPoint, Panel parentPanel, Type formItemType)
+        public InsertionRectangle(Point initialPoint, Panel parentPanel, Type formItemType)
         {
             FormItemType = formItemType;
-            InsertionPoint = initalPoint;
+            InsertionPoint = initialPoint;
             this.parentPanel = parentPanel;
             InitializeComponent();
             MoveThumbColor = DefaultMoveThumbColor;
 
-            SetValue(Canvas.LeftProperty, (double)initalPoint.X);
+            SetValue(Canvas.LeftProperty, initialPoint.X);
             // Lifts the rectangle by the size-tip height so its top edge, below the tip, lands on
             // the clicked point.
-            SetValue(Canvas.TopProperty, (double)initalPoint.Y - sizeTipGrid.Height);
+            SetValue(Canvas.TopProperty, initialPoint.Y - sizeTipGrid.Height);
 
             // These handlers stay attached until Release, so the rectangle tracks the mouse and
-            // wheel while it is being placed. OptimalVisbilityHandler is never detached, not even
+            // wheel while it is being placed. OptimalVisibilityHandler is never detached, not even
             // by Release.
             parentPanel.MouseMove += ParentPanel_MouseMove;
             parentPanel.MouseWheel += ParentPanel_MouseWheel;
-            parentPanel.MouseMove += OptimalVisbilityHandler;
+            parentPanel.MouseMove += OptimalVisibilityHandler;
             parentPanel.MouseDown += ParentPanel_MouseDown;
 
             InitializeSizePresetsForItem(formItemType);
@@ -99,24 +99,23 @@ namespace DocScanFx_Form_Editor.UserControls
         }
 
 
-        public InsertionRectangle(Point initalPoint, System.Windows.Controls.Panel parentPanel, IFormItem formItem)
+        public InsertionRectangle(Point initialPoint, System.Windows.Controls.Panel parentPanel, IFormItem formItem)
         {
-            var itemType = formItem.GetType();
             FormItemType = formItem.GetType();
             FormItem = formItem;
-            InsertionPoint = initalPoint;
+            InsertionPoint = initialPoint;
             this.parentPanel = parentPanel;
             InitializeComponent();
             MoveThumbColor = DefaultMoveThumbColor;
 
-            SetValue(Canvas.LeftProperty, (double)initalPoint.X);
-            SetValue(Canvas.TopProperty, (double)initalPoint.Y);
+            SetValue(Canvas.LeftProperty, initialPoint.X);
+            SetValue(Canvas.TopProperty, initialPoint.Y);
 
             // An existing item starts out already released. It gets no mouse tracking, and its
             // thumbs are shown at once.
             FadeOutSizeTip();
             ShowResizeMoveThumbs();
-            InitializeSizePresetsForItem(itemType);
+            InitializeSizePresetsForItem(FormItemType);
 
             // The FormItem setter already stored the item in _formItem, so IsHitTestVisible below
             // acts on this same instance.
@@ -183,11 +182,11 @@ namespace DocScanFx_Form_Editor.UserControls
         {
             get
             {
-                return this._IsSelected;
+                return this._isSelected;
             }
             set
             {
-                _IsSelected = value;
+                _isSelected = value;
                 if (value)
                 {
                     rectangle.Stroke = new SolidColorBrush(Colors.LimeGreen);
@@ -243,13 +242,13 @@ namespace DocScanFx_Form_Editor.UserControls
             set { SetValue(SizePresetProperty, value); }
         }
 
-        private bool __skipSizePresetChangedCallback = false;
+        private bool _skipSizePresetChangedCallback = false;
         private static void PresetChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var rect = (InsertionRectangle)d;
             // Set only by SetPresetWithoutCallback, so the preset can be restored without
             // overwriting width, font size or lines that the user already edited.
-            if (rect.__skipSizePresetChangedCallback) return;
+            if (rect._skipSizePresetChangedCallback) return;
 
             var val = (ItemSizePreset)e.NewValue;
 
@@ -284,7 +283,7 @@ namespace DocScanFx_Form_Editor.UserControls
                 rect.FontSize = (double)itemSpecificPreset.FontSize;
 
             if ( itemSpecificPreset.Lines.HasValue )
-                ((rect.FormItem as MultiLineText)).AvailableLines = itemSpecificPreset.Lines.Value;
+                (rect.FormItem as MultiLineText).AvailableLines = itemSpecificPreset.Lines.Value;
 
             if ( itemSpecificPreset.InputMode.HasValue )
             {
@@ -296,7 +295,7 @@ namespace DocScanFx_Form_Editor.UserControls
           
         }
 
-        private static void WidhtChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void WidthChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
 
         }
@@ -310,19 +309,19 @@ namespace DocScanFx_Form_Editor.UserControls
             {
                 // If the current preset is not in the list, IndexOf returns -1. Going up, that
                 // gives -2, which is out of range. Going down, it gives 0, which is Custom.
-                var scaninIndex = _sizePresets.IndexOf(SizePreset) - 1;
-                if (scaninIndex == -1)
-                    scaninIndex = _sizePresets.Count - 1;
+                var previousIndex = _sizePresets.IndexOf(SizePreset) - 1;
+                if (previousIndex == -1)
+                    previousIndex = _sizePresets.Count - 1;
 
-                SizePreset = _sizePresets[scaninIndex];
+                SizePreset = _sizePresets[previousIndex];
             }
             else
             {
-                var ascaninIndex = _sizePresets.IndexOf(SizePreset) + 1;
-                if (ascaninIndex == _sizePresets.Count)
-                    ascaninIndex = 0;
+                var nextIndex = _sizePresets.IndexOf(SizePreset) + 1;
+                if (nextIndex == _sizePresets.Count)
+                    nextIndex = 0;
 
-                SizePreset = _sizePresets[ascaninIndex];
+                SizePreset = _sizePresets[nextIndex];
             }
 
             // Marked handled so the wheel does not also scroll the parent while placing.
@@ -362,7 +361,7 @@ namespace DocScanFx_Form_Editor.UserControls
             // selector and this property move together.
             SetBinding(SizePresetProperty, binding);
 
-            BindSpecialzedProperties();
+            BindSpecializedProperties();
             BindViewMode();
 
             var itemDicom = (string)this.GetValue(Extensions.ItemDicomTagProperty);
@@ -378,44 +377,44 @@ namespace DocScanFx_Form_Editor.UserControls
 
         private void BindNameDescriptionTipFields()
         {
-            var nt = propertiesWindow.ItemNameTextBox;
-            var dt = propertiesWindow.ItemDescriptionTextBox;
-            var tt = propertiesWindow.ItemTipTextBox;
+            var nameTextBox = propertiesWindow.ItemNameTextBox;
+            var descriptionTextBox = propertiesWindow.ItemDescriptionTextBox;
+            var tipTextBox = propertiesWindow.ItemTipTextBox;
 
             // The text boxes are filled before the bindings are made. Each binding then pushes the
             // box text back onto this control, so this first copy keeps the stored values.
-            nt.Text = (string)GetValue(Extensions.ItemNameProperty);
+            nameTextBox.Text = (string)GetValue(Extensions.ItemNameProperty);
 
-            dt.Text = (string)GetValue(Extensions.ItemDescriptionProperty);
+            descriptionTextBox.Text = (string)GetValue(Extensions.ItemDescriptionProperty);
 
-            tt.Text = (string)GetValue(Extensions.ItemTipProperty);
+            tipTextBox.Text = (string)GetValue(Extensions.ItemTipProperty);
 
             // PropertyChanged updates on every keystroke instead of on lost focus.
-            Binding bindget = new Binding
+            Binding nameBinding = new Binding
             {
-                Source = nt,
+                Source = nameTextBox,
                 Path = new PropertyPath("Text"),
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             };
 
-            Binding bindgdt = new Binding
+            Binding descriptionBinding = new Binding
             {
-                Source = dt,
+                Source = descriptionTextBox,
                 Path = new PropertyPath("Text"),
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             };
 
-            Binding bindgtt = new Binding
+            Binding tipBinding = new Binding
             {
-                Source = tt,
+                Source = tipTextBox,
                 Path = new PropertyPath("Text"),
                 UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
             };
 
 
-            SetBinding(Extensions.ItemNameProperty, bindget);
-            SetBinding(Extensions.ItemDescriptionProperty, bindgdt);
-            SetBinding(Extensions.ItemTipProperty, bindgtt);
+            SetBinding(Extensions.ItemNameProperty, nameBinding);
+            SetBinding(Extensions.ItemDescriptionProperty, descriptionBinding);
+            SetBinding(Extensions.ItemTipProperty, tipBinding);
         }
 
         private void BindViewMode()
@@ -441,7 +440,7 @@ namespace DocScanFx_Form_Editor.UserControls
         /// <Summary>
         /// Handles binding of unique <see cref="IFormItem"/> members to the <see cref="Window"/> controlling edit functionality.
         /// </Summary>
-        private void BindSpecialzedProperties()
+        private void BindSpecializedProperties()
         {
             /* General Description
             ** ----------------------------------------------------------------------------
@@ -476,7 +475,7 @@ namespace DocScanFx_Form_Editor.UserControls
                     Mode = BindingMode.TwoWay
                 };
 
-                Binding IMBind = new Binding
+                Binding inputModeBind = new Binding
                 {
                     Source = textControl,
                     Path = new PropertyPath(nameof(IItemTextEditor.SelectedInputMode)),
@@ -485,7 +484,7 @@ namespace DocScanFx_Form_Editor.UserControls
 
 
                 _formItem.SetBinding(OneLineText.TextProperty, textBind);
-                _formItem.SetBinding(OneLineText.InputModeProperty, IMBind);
+                _formItem.SetBinding(OneLineText.InputModeProperty, inputModeBind);
                 // The font binds on this rectangle, not on the item, so the item can take the font
                 // through inheritance. The same holds for the other font bindings.
                 this.SetBinding(FontFamilyProperty, fontBind);
@@ -611,10 +610,10 @@ namespace DocScanFx_Form_Editor.UserControls
             string name = propertiesWindow.ItemNameTextBox.Text;
             string desc = propertiesWindow.ItemDescriptionTextBox.Text;
             string tip = propertiesWindow.ItemTipTextBox.Text;
-            string itemdicomtag = propertiesWindow.ItemDicomTagBox.HexCode;
-            string ItemDicomParams = propertiesWindow.ItemDicomParametersTextBox.Text;
+            string itemDicomTag = propertiesWindow.ItemDicomTagBox.HexCode;
+            string itemDicomParams = propertiesWindow.ItemDicomParametersTextBox.Text;
             var preset = propertiesWindow.ItemSizePresetSelector.SelectedSizePreset;
-            var fontsize = propertiesWindow.FontSizeControl.Value;
+            var fontSize = propertiesWindow.FontSizeControl.Value;
 
             // Clears only bindings on this rectangle. Bindings set on _formItem (text, items
             // source, view mode, lines) stay attached to the window's controls.
@@ -623,20 +622,19 @@ namespace DocScanFx_Form_Editor.UserControls
             this.SetValue(Extensions.ItemNameProperty, name);
             this.SetValue(Extensions.ItemDescriptionProperty, desc);
             this.SetValue(Extensions.ItemTipProperty, tip);
-            this.SetValue(Extensions.ItemDicomTagProperty, itemdicomtag);
-            this.SetValue(Extensions.ItemDicomParametersProperty, ItemDicomParams);
+            this.SetValue(Extensions.ItemDicomTagProperty, itemDicomTag);
+            this.SetValue(Extensions.ItemDicomParametersProperty, itemDicomParams);
 
             // Restores the preset without running PresetChangedCallback, so a named preset does
             // not reset the width and font size restored here.
             SetPresetWithoutCallback(this, preset);
 
-            this.FontSize = fontsize;
+            this.FontSize = fontSize;
             AreaWidth = propertiesWindow.WidthControl.Value;
 
             if (FormItem is OneLineText oneLine)
             {
-                TextInputMode inputMode = propertiesWindow.TextEditor.SelectedInputMode;
-                oneLine.InputMode = inputMode;
+                oneLine.InputMode = propertiesWindow.TextEditor.SelectedInputMode;
             }
             else if (FormItem is Combo combo)
             {
@@ -657,11 +655,11 @@ namespace DocScanFx_Form_Editor.UserControls
 
             // Position is restored last, from the X and Y controls, because clearing the bindings
             // removed the bound Canvas.Left and Canvas.Top.
-            double XValue = Convert.ToDouble(propertiesWindow.XControl.Value);
-            double YValue = Convert.ToDouble(propertiesWindow.YControl.Value);
+            double x = Convert.ToDouble(propertiesWindow.XControl.Value);
+            double y = Convert.ToDouble(propertiesWindow.YControl.Value);
 
-            this.SetValue(Canvas.LeftProperty, XValue);
-            this.SetValue(Canvas.TopProperty, YValue);
+            this.SetValue(Canvas.LeftProperty, x);
+            this.SetValue(Canvas.TopProperty, y);
 
             // Dropped so that a second unregister throws and the window can be given to another
             // rectangle.
@@ -672,9 +670,9 @@ namespace DocScanFx_Form_Editor.UserControls
 
         private static void SetPresetWithoutCallback(InsertionRectangle rect, ItemSizePreset preset)
         {
-            rect.__skipSizePresetChangedCallback = true;
+            rect._skipSizePresetChangedCallback = true;
             rect.SizePreset = preset;
-            rect.__skipSizePresetChangedCallback = false;
+            rect._skipSizePresetChangedCallback = false;
         }
 
         private void BindIntegerUpDownControls(System.Windows.DependencyProperty dp, IIntegerUpDownControl src, BindingMode mode = BindingMode.TwoWay)
@@ -719,7 +717,7 @@ namespace DocScanFx_Form_Editor.UserControls
         /// </Summary>
         public void Release()
         {
-            // OptimalVisbilityHandler stays attached. Release never sets a flag that blocks repeat
+            // OptimalVisibilityHandler stays attached. Release never sets a flag that blocks repeat
             // calls, so a second call raises Released again.
             parentPanel.MouseMove -= ParentPanel_MouseMove;
 
@@ -772,34 +770,34 @@ namespace DocScanFx_Form_Editor.UserControls
             StartRectangleFlashing(RepeatBehavior.Forever);
         }
 
-        private void StartRectangleFlashing(RepeatBehavior reapeat, Action callback = null)
+        private void StartRectangleFlashing(RepeatBehavior repeat, Action callback = null)
         {
             // The cast assumes Stroke is a SolidColorBrush. Every stroke assigned in this control
             // is one.
-            var cs = ((SolidColorBrush)rectangle.Stroke).Color;
+            var currentColor = ((SolidColorBrush)rectangle.Stroke).Color;
             // The flash goes to the other color of the pair: a green stroke flashes red, and any
             // other stroke flashes green.
-            var finalColor = cs == Colors.LimeGreen ? Colors.Red : Colors.LimeGreen;
+            var finalColor = currentColor == Colors.LimeGreen ? Colors.Red : Colors.LimeGreen;
 
             ColorAnimation colorAnim = new ColorAnimation()
             {
-                From = cs,
+                From = currentColor,
                 To = finalColor,
                 Duration = TimeSpan.FromSeconds(.2),
                 AutoReverse = true,
-                RepeatBehavior = reapeat
+                RepeatBehavior = repeat
             };
 
-            var sb = new Storyboard();
-            sb.Children.Add(colorAnim);
+            var storyboard = new Storyboard();
+            storyboard.Children.Add(colorAnim);
 
             Storyboard.SetTarget(colorAnim, rectangle);
             Storyboard.SetTargetProperty(colorAnim, new PropertyPath("(Rectangle.Stroke).(SolidColorBrush.Color)"));
 
             if(callback != null)
-                sb.Completed += (object s, EventArgs a) => callback();
+                storyboard.Completed += (object s, EventArgs a) => callback();
 
-            sb.Begin();
+            storyboard.Begin();
         }
 
         /// <Summary>
@@ -819,7 +817,7 @@ namespace DocScanFx_Form_Editor.UserControls
         public void ShowTabIndex()
         {
             tabIndexView.Visibility = Visibility.Visible;
-            dimentionsView.Visibility = Visibility.Collapsed;
+            dimensionsView.Visibility = Visibility.Collapsed;
             // The tip is forced fully visible, and the hover handlers are detached so that mouse
             // leave cannot fade the tab number.
             this.sizeTipStackPanel.Opacity = 1;
@@ -834,8 +832,8 @@ namespace DocScanFx_Form_Editor.UserControls
         public void HideTabIndex()
         {
             tabIndexView.Visibility = Visibility.Collapsed;
-            dimentionsView.Visibility = Visibility.Visible;
-            sizeTipStackPanel.Opacity = fadedSozeTipOpacity;
+            dimensionsView.Visibility = Visibility.Visible;
+            sizeTipStackPanel.Opacity = fadedSizeTipOpacity;
 
             // Calling this when the handlers are already attached adds them a second time. XAML
             // already attaches them once.
@@ -971,8 +969,8 @@ namespace DocScanFx_Form_Editor.UserControls
         {
             // The position is read before deciding, but it is used only when this rectangle moves
             // alone.
-            var tempLeftPoint = (double)GetValue(Canvas.LeftProperty);
-            var tempTopPoint = (double)GetValue(Canvas.TopProperty);
+            var left = (double)GetValue(Canvas.LeftProperty);
+            var top = (double)GetValue(Canvas.TopProperty);
 
             if (IsSelected)
             {
@@ -982,13 +980,13 @@ namespace DocScanFx_Form_Editor.UserControls
             }
             else
             {
-                SetValue(Canvas.LeftProperty, tempLeftPoint + e.HorizontalChange);
-                SetValue(Canvas.TopProperty, tempTopPoint + e.VerticalChange);
+                SetValue(Canvas.LeftProperty, left + e.HorizontalChange);
+                SetValue(Canvas.TopProperty, top + e.VerticalChange);
             }
 
         }
 
-        private void OptimalVisbilityHandler(object sender, MouseEventArgs e)
+        private void OptimalVisibilityHandler(object sender, MouseEventArgs e)
         {
         }
 
@@ -1031,8 +1029,8 @@ namespace DocScanFx_Form_Editor.UserControls
             // so the bottom edge stays put. There is no minimum height here.
             this.AreaHeight -= e.VerticalChange;
 
-            double tempTopPoint = (double)GetValue(Canvas.TopProperty);
-            SetValue(Canvas.TopProperty, tempTopPoint + e.VerticalChange);
+            double top = (double)GetValue(Canvas.TopProperty);
+            SetValue(Canvas.TopProperty, top + e.VerticalChange);
             this._lastCustomSize.Height = AreaHeight;
 
             OnSizeChangedAfterRelease();
@@ -1054,18 +1052,18 @@ namespace DocScanFx_Form_Editor.UserControls
             // Dragging left has a negative HorizontalChange, which widens the item. For example, a
             // width of 100 dragged by -10 becomes 110, and Left moves 10 to the left.
             this.AreaWidth += (-1 * e.HorizontalChange);
-            double tempLeftPoint = (double)GetValue(Canvas.LeftProperty);
+            double left = (double)GetValue(Canvas.LeftProperty);
 
             // Minimum width is 40. When clamped, Left is written back unchanged, so the left edge
             // stops instead of sliding past the right edge.
             if (AreaWidth < 40)
             {
                 AreaWidth = 40;
-                SetValue(Canvas.LeftProperty, tempLeftPoint);
+                SetValue(Canvas.LeftProperty, left);
             }
             else
             {
-                SetValue(Canvas.LeftProperty, tempLeftPoint + e.HorizontalChange);
+                SetValue(Canvas.LeftProperty, left + e.HorizontalChange);
                 _lastCustomSize.Width = AreaWidth;
                 OnSizeChangedAfterRelease();
             }
@@ -1171,26 +1169,24 @@ namespace DocScanFx_Form_Editor.UserControls
 
         private void ParentPanel_MouseMove(object sender, MouseEventArgs e)
         {
-            var pp = e.GetPosition(parentPanel);
+            var mousePosition = e.GetPosition(parentPanel);
 
             // Repeated move events at the same point are skipped.
             if (_lastMoveMousePosition.HasValue)
-                if (_lastMoveMousePosition.Value == pp) return;
+                if (_lastMoveMousePosition.Value == mousePosition) return;
 
             // Width runs from the insertion point to the cursor, with a minimum of 40. For
             // example, a click at X=100 and a cursor at X=250 gives a width of 150, and a cursor
             // at X=120 gives 40. Height does not follow the mouse.
-            double tempWidth = pp.X - InsertionPoint.X;
+            double width = mousePosition.X - InsertionPoint.X;
 
-            if (tempWidth < 40)
-                tempWidth = 40;
+            if (width < 40)
+                width = 40;
 
-            this.AreaWidth = tempWidth;
+            this.AreaWidth = width;
 
-            Size csize = new Size(AreaWidth, AreaHeight);
-
-            _lastMoveMousePosition = pp;
-            _lastCustomSize = csize;
+            _lastMoveMousePosition = mousePosition;
+            _lastCustomSize = new Size(AreaWidth, AreaHeight);
         }
 
         public void Finialize()
@@ -1218,7 +1214,7 @@ namespace DocScanFx_Form_Editor.UserControls
         private void MainContainerGrid_MouseLeave(object sender, MouseEventArgs e)
         {
             if (IsReleased == false) return;
-            sizeTipStackPanel.Opacity = fadedSozeTipOpacity;
+            sizeTipStackPanel.Opacity = fadedSizeTipOpacity;
         }
 
         /// <summary>
