@@ -10,10 +10,10 @@ namespace FormItems.Helpers
         /// </summary>
         public static bool? GetBoolAttribute(this XmlReader reader, string name)
         {
-            var stringvalue = reader.GetAttribute(name);
-            if (string.IsNullOrEmpty(stringvalue))
+            var stringValue = reader.GetAttribute(name);
+            if (string.IsNullOrEmpty(stringValue))
                 return null;
-            return bool.Parse(stringvalue);
+            return bool.Parse(stringValue);
         }
 
         /// <summary>

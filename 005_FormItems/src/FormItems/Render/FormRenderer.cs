@@ -61,16 +61,16 @@ namespace FormItems.Render
                 {
                     var drawingEnabled = reader.GetBoolAttribute("DrawingEnabled");
                     var textEnabled = reader.GetBoolAttribute("TextEnabled");
-                    var verson = reader.GetAttribute("Version");
+                    var version = reader.GetAttribute("Version");
                     // A missing Version defaults to "2.0", and missing DrawingEnabled or
                     // TextEnabled attributes default to true.
-                    if (string.IsNullOrEmpty(verson))
-                        verson = "2.0";
+                    if (string.IsNullOrEmpty(version))
+                        version = "2.0";
                     if (drawingEnabled == null)
                         drawingEnabled = true;
                     if (textEnabled == null)
                         textEnabled = true;
-                    FormInfo = new FormInfo(verson, drawingEnabled.Value, textEnabled.Value);
+                    FormInfo = new FormInfo(version, drawingEnabled.Value, textEnabled.Value);
                     OnReadingRootForm();
                     continue;
                 }
@@ -108,7 +108,7 @@ namespace FormItems.Render
                 }
                 else if (type == typeof(MultiLineText))
                 {
-                    rect = rect = CreateBasicTextItem(reader, type);
+                    rect = CreateBasicTextItem(reader, type);
                     // Lines is required. If it is missing, int.Parse throws.
                     var lines = reader.GetIntAttribute("Lines");
                     var thisItem = (MultiLineText)rect.FormItem;
@@ -294,8 +294,7 @@ namespace FormItems.Render
             // The serializer omits TabIndex for int.MaxValue, so the rect keeps its default.
             if (!string.IsNullOrEmpty(tabIndex))
             {
-                var index = int.Parse(tabIndex);
-                rect.TabIndex = index;
+                rect.TabIndex = int.Parse(tabIndex);
             }
             // NaN is WPF's auto width for the inner control. The saved width stays on the rect as
             // AreaWidth.

@@ -165,8 +165,7 @@ namespace FormItems.Serialization
                 var combo = item.FormItem as Combo;
                 var options = combo.ItemsSource.ToList();
                 var selectedOption = combo.SelectedOption;
-                string initialText = combo.Text;
-                writer.WriteAttributeString("Text", initialText);
+                writer.WriteAttributeString("Text", combo.Text);
                 writer.WriteAttributeString("InputMode", combo.InputMode.ToString());
                 writer.WriteStartElement("Combo.Options");
                 foreach (var option in options)
@@ -195,7 +194,7 @@ namespace FormItems.Serialization
 
                 // Group conflicts are tracked only for checked boxes, which are written as
                 // CheckedBox whatever their control type.
-                if (item.FormItem is ICheckBox content && content.IsChecked)
+                if (item.FormItem is ICheckBox checkBox && checkBox.IsChecked)
                 {
                     if (groupableItem.IsGrouped)
                     {
@@ -218,8 +217,7 @@ namespace FormItems.Serialization
                         }
                         else
                         {
-                            var value = content.IsChecked;
-                            groupsDic.Add(groupableItem.GroupId, value);
+                            groupsDic.Add(groupableItem.GroupId, checkBox.IsChecked);
                         }
                     }
                 }
@@ -257,7 +255,7 @@ namespace FormItems.Serialization
             writer.WriteAttributeString("Preset", rect.SizePreset.ToString());
             // int.MaxValue means no tab index. The attribute is then omitted, and the renderer
             // leaves TabIndex unset.
-            if (!(tabIndex == int.MaxValue))
+            if (tabIndex != int.MaxValue)
                 writer.WriteAttributeString("TabIndex", tabIndex.ToString());
         }
 

@@ -130,7 +130,7 @@ namespace TordaVex.FormItems {
 		/// Focus on this form item and highlight it
 		/// </summary>
 		public void FindMe() {
-			// Their's no find functionality for
+			// There's no find functionality for
 			// this item type
 		}
 

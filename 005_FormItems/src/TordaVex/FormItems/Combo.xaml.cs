@@ -169,8 +169,8 @@ namespace TordaVex.FormItems {
         public IFormItem Clone() {
             // Setting InputMode runs its change callback, which clears Text if it does not fit the
             // mode.
-            Combo newCombinedBox = new Combo { Text = Text, InputMode = InputMode };
-            newCombinedBox.ItemsSource = new ObservableCollection<DropdownOption>();
+            Combo clonedCombo = new Combo { Text = Text, InputMode = InputMode };
+            clonedCombo.ItemsSource = new ObservableCollection<DropdownOption>();
 
             // Item sources
             if (ItemsSource.Count > 0) {
@@ -178,7 +178,7 @@ namespace TordaVex.FormItems {
                 foreach (DropdownOption comboItem in ItemsSource) {
                     // Options are copied as new instances with only Content and TextColor, so
                     // edits to the clone do not touch the original.
-                    newCombinedBox.ItemsSource.Add(new DropdownOption {
+                    clonedCombo.ItemsSource.Add(new DropdownOption {
                         Content = comboItem.Content,
                         TextColor = comboItem.TextColor
                     });
@@ -190,16 +190,16 @@ namespace TordaVex.FormItems {
                     // instances. SelectedOption must be one of ItemsSource, or the index is -1 and
                     // the lookup throws.
                     int selectedIndex = ItemsSource.IndexOf(SelectedOption);
-                    newCombinedBox.SelectedOption = newCombinedBox.ItemsSource[selectedIndex];
+                    clonedCombo.SelectedOption = clonedCombo.ItemsSource[selectedIndex];
                 }
 
             }
 
             // Tab index
-            ((IFormItem)newCombinedBox).TabIndex = ((IFormItem)this).TabIndex;
+            ((IFormItem)clonedCombo).TabIndex = ((IFormItem)this).TabIndex;
 
             // Return our new cloned box
-            return newCombinedBox;
+            return clonedCombo;
         }
     }
 }

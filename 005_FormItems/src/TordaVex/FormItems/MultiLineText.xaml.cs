@@ -67,7 +67,7 @@ namespace TordaVex.FormItems
         if (actualLineCount == 1)
           return 2;
 
-        return (int)this.GetValue(ActualLineCountProperty);
+        return actualLineCount;
       }
       set { this.SetValue(ActualLineCountProperty, value); }
     }

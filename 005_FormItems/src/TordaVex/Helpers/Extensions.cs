@@ -54,7 +54,7 @@ namespace TordaVex.Helpers {
 		/// <summary>
 		/// Gets the value of the InputMode attached property for a given object
 		/// </summary>
-		/// <param name="obj">The object to get teh property value from</param>
+		/// <param name="obj">The object to get the property value from</param>
 		/// <returns></returns>
 		public static TextInputMode GetInputMode(DependencyObject obj) {
 			return (TextInputMode)obj.GetValue(InputModeProperty);
@@ -198,7 +198,7 @@ namespace TordaVex.Helpers {
 		/// <summary>
 		/// Gets the value of the ViewMode attached property for a given object
 		/// </summary>
-		/// <param name="obj">The object to get teh property value from</param>
+		/// <param name="obj">The object to get the property value from</param>
 		/// <returns></returns>
 		public static ItemViewMode GetViewMode(DependencyObject obj) {
 			// Returns ItemViewMode.None on elements where the property was never set.
@@ -216,7 +216,7 @@ namespace TordaVex.Helpers {
 		
 		#endregion
 		
-		#region Tets
+		#region Tip
 		
 		/// <summary>
 		/// The item tip attached property
@@ -242,7 +242,7 @@ namespace TordaVex.Helpers {
 			obj.SetValue(ItemTipProperty, value);
 		}
 
-		#endregion Text
+		#endregion Tip
 
 		#region Description
 
