@@ -65,15 +65,15 @@ namespace TordaVex
                 Application.Current.Shutdown();
             }
 
-            string imageSrcPath = args.GetValue("-src");
-            formPath = args.GetValue("-form");
-            Left = args.GetValue("-x", 0, (x) => double.Parse(x));
-            Top = args.GetValue("-y", 0, (x) => double.Parse(x));
-            viewScaleOverride = args.GetValue<double?>("-viewScale", null, (x) => double.Parse(x));
-            ItemPropertiesWindow.IsDicomTagEnabled = args.Contains("-DICOM");
+            string imageSrcPath = args.GetValue(CliArgs.ImgPathArgName);
+            formPath = args.GetValue(CliArgs.FormPathArgName);
+            Left = args.GetValue(CliArgs.WindowXArgName, 0, (x) => double.Parse(x));
+            Top = args.GetValue(CliArgs.WindowYArgName, 0, (x) => double.Parse(x));
+            viewScaleOverride = args.GetValue<double?>(CliArgs.ViewScaleOverrideArgName, null, (x) => double.Parse(x));
+            ItemPropertiesWindow.IsDicomTagEnabled = args.Contains(CliArgs.DicomArgName);
             // -CustomMacros is a comma-separated list with each entry trimmed; when absent, an
             // empty array is used.
-            customDicomMacros = args.GetValue<string[]>("-CustomMacros", new string[] { }, x => x.Split(',').Select(s => s.Trim()).ToArray());
+            customDicomMacros = args.GetValue<string[]>(CliArgs.CustomDicomMacrosArgName, new string[] { }, x => x.Split(',').Select(s => s.Trim()).ToArray());
 
             // On a missing image the constructor stops here, leaving formInfo unset and key
             // holding unregistered; Window_Loaded reports the error.
@@ -134,7 +134,7 @@ namespace TordaVex
             }
         }
 
-        private void SetWindowDimentionBasedOnImage(double scale = 1)
+        private void SetWindowDimensionBasedOnImage(double scale = 1)
         {
             if (!(this.rootCanvas.Background is ImageBrush))
             {
@@ -220,11 +220,11 @@ namespace TordaVex
 
         private void OpenContextMenu(MouseButtonEventArgs e)
         {
-            Point clickPiont = e.GetPosition(itemsCanvas);
-            bool clickOnSelectedItem = selectedItems.Any(i => i.GetCurrentAreaInfo().ToRect().Contains(clickPiont));
+            Point clickPoint = e.GetPosition(itemsCanvas);
+            bool clickOnSelectedItem = selectedItems.Any(i => i.GetCurrentAreaInfo().ToRect().Contains(clickPoint));
             FilterContextMenuItems(clickOnSelectedItem);
             itemsCanvas.ContextMenu.IsOpen = true;
-            insertLocation = clickPiont;
+            insertLocation = clickPoint;
         }
 
         private void FilterContextMenuItems(bool clickOnSelectedItem)
@@ -299,8 +299,8 @@ namespace TordaVex
                 this.pasteItemSeperator.Visibility = Visibility.Visible;
                 this.copyMenuItem.Visibility = Visibility.Visible;
 
-                bool selectedAllCheckorBoxes = selectedItems.All(i => i.FormItemType == typeof(CheckedBox) || i.FormItemType == typeof(UncheckedBox));
-                if (selectedAllCheckorBoxes)
+                bool selectedAllCheckBoxes = selectedItems.All(i => i.FormItemType == typeof(CheckedBox) || i.FormItemType == typeof(UncheckedBox));
+                if (selectedAllCheckBoxes)
                 {
                     bool areGrouped = GroupHelper.AreGroup(selectedItems);
                     if(areGrouped)
@@ -337,8 +337,8 @@ namespace TordaVex
         private void InsertControlMenuItem_Click(object sender, RoutedEventArgs e)
         {
             MenuItem item = (MenuItem)sender;
-            string mitemTag = item.GetStringTag();
-            Type itemType = FormItemHelpers.GetFormItemType(mitemTag);
+            string itemTag = item.GetStringTag();
+            Type itemType = FormItemHelpers.GetFormItemType(itemTag);
 
             // insertLocation is overwritten on each insert, so repeated inserts without a new
             // right-click cascade by 30. A click at (100,100) places items at (130,130), then
@@ -540,8 +540,8 @@ namespace TordaVex
 
         private void AlignMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            MenuItem mitem = (MenuItem)sender;
-            string tag = (string)mitem.Tag;
+            MenuItem menuItem = (MenuItem)sender;
+            string tag = (string)menuItem.Tag;
             if (tag.Contains("left"))
                 Align.ToLeft(selectedItems);
             else if (tag.Contains("right"))
@@ -695,7 +695,7 @@ namespace TordaVex
 
             this.itemsCanvas.RenderTransform = scaleTransform;
 
-            SetWindowDimentionBasedOnImage(scale);
+            SetWindowDimensionBasedOnImage(scale);
             currentViewScale = scale;
         }
 
@@ -752,17 +752,17 @@ namespace TordaVex
             undoStack.Push(rect);
         }
 
-        private void RightThumb_DragDelte(object sender, DragDeltaEventArgs e)
+        private void RightThumb_DragDelta(object sender, DragDeltaEventArgs e)
         {
             ResizeFromRight(e);
         }
 
-        private void Lefthumb_DragDelte(object sender, DragDeltaEventArgs e)
+        private void LeftThumb_DragDelta(object sender, DragDeltaEventArgs e)
         {
             ResizeFromLeft(e);
         }
 
-        private void Bottomhumb_DragDelte(object sender, DragDeltaEventArgs e)
+        private void BottomThumb_DragDelta(object sender, DragDeltaEventArgs e)
         {
             ResizeFromBottom(e);
         }
@@ -932,18 +932,18 @@ namespace TordaVex
             foreach (var item in allItems)
             {
                 // Only one item per preset target may hold a given preset, so the same preset is
-                // cleared (set to 0) on others before it is assigned here.
+                // cleared (set to Custom) on others before it is assigned here.
                 var areSamePresetTarget = SizePresetStore.HaveSamePresetTarget(item, selectedItem);
                 bool sizePresetHasSameValue = sizePreset == item.SizePreset;
 
                 if (areSamePresetTarget && sizePresetHasSameValue)
                 {
-                    item.SizePreset = 0;
+                    item.SizePreset = ItemSizePreset.Custom;
                 }
             }
 
-            var dims = SizePreset.CreateFor(selectedItem);
-            SizePresetStore.SaveFor(selectedItem.FormItemType, dims, sizePreset);
+            var preset = SizePreset.CreateFor(selectedItem);
+            SizePresetStore.SaveFor(selectedItem.FormItemType, preset, sizePreset);
             selectedItem.SizePreset = sizePreset;
         }
 
@@ -1034,11 +1034,9 @@ namespace TordaVex
                 return 1;
             } 
 
-            double wHeightRatio = workingArea.Height / requiredHeight;
-            double WidthWidthRatio = workingArea.Width / this.image.Width;
-            double scale = Math.Min(wHeightRatio, WidthWidthRatio);
-
-            return scale;
+            double heightRatio = workingArea.Height / requiredHeight;
+            double widthRatio = workingArea.Width / this.image.Width;
+            return Math.Min(heightRatio, widthRatio);
         }
 
         private void SaveButton_Click(object sender, RoutedEventArgs e)

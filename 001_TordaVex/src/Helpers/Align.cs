@@ -33,15 +33,15 @@ namespace TordaVex.Helpers
 		/// </summary>
 		public static void ToRight(IEnumerable<InsertionRectangle> items)
 		{
-			var xBacket = 0.0;
+			var maxX = 0.0;
 			var rightMostX = 0.0;
 
 			foreach (var i in items)
 			{
 				var iInfo = i.GetCurrentAreaInfo();
-				if (iInfo.X > xBacket)
+				if (iInfo.X > maxX)
 				{
-					xBacket = iInfo.X;
+					maxX = iInfo.X;
 
 					rightMostX = iInfo.X + iInfo.Width;
 				}
@@ -77,7 +77,7 @@ namespace TordaVex.Helpers
 		/// </summary>
 		public static void ToBottom(IEnumerable<InsertionRectangle> items)
 		{
-			var yBacket = 0.0;
+			var maxBottom = 0.0;
 			var bottomY = 0.0;
 
 			var areasInfo = GetAreaInfos(items);
@@ -85,9 +85,9 @@ namespace TordaVex.Helpers
 			foreach (var i in areasInfo)
 			{
 				double y = i.Y + i.Height;
-				if (y > yBacket)
+				if (y > maxBottom)
 				{
-					yBacket = y;
+					maxBottom = y;
 
 					bottomY = y;
 				}

@@ -36,18 +36,18 @@ namespace TordaVex.Helpers
                 return _cliArgs[Array.IndexOf(_cliArgs, argName) + 1];
             return fallback;
         }
-        public T GetValue<T>(string argName, T fallback, Func<string, T> transferFucntion)
+        public T GetValue<T>(string argName, T fallback, Func<string, T> transferFunction)
         {
-            // A null transferFucntion is only rejected when the argument is present; otherwise the
+            // A null transferFunction is only rejected when the argument is present; otherwise the
             // fallback is returned without checking it.
             if (_cliArgs.Contains(argName))
             {
                 var str = _cliArgs[Array.IndexOf(_cliArgs, argName) + 1];
 
-                if (transferFucntion == null)
-                    throw new ArgumentNullException(nameof(transferFucntion));
+                if (transferFunction == null)
+                    throw new ArgumentNullException(nameof(transferFunction));
 
-                return transferFucntion(str);
+                return transferFunction(str);
             }
             return fallback;
         }

@@ -18,11 +18,11 @@ namespace TordaVex.Helpers
         /// </summary>
         private static readonly DispatcherTimer controlHoldTimer;
         private static bool timerStarted = false;
-        private static bool controlHolded = false;
+        private static bool controlHeld = false;
 
-        public static void CloseOnEscape(this Window wnd)
+        public static void CloseOnEscape(this Window window)
         {
-            wnd.KeyDown += Wnd_KeyDown;
+            window.KeyDown += Wnd_KeyDown;
         }
 
         /// <summary>
@@ -54,12 +54,12 @@ namespace TordaVex.Helpers
         {
 
             // Set before the loop so the next KeyUp knows to restore opacity.
-            controlHolded = true;
+            controlHeld = true;
             controlHoldTimer.Stop();
 
-            var wnds = Application.Current.Windows;
+            var windows = Application.Current.Windows;
 
-            foreach (Window w in wnds)
+            foreach (Window w in windows)
             {
                 if (w == Application.Current.MainWindow)
                     continue;
@@ -74,16 +74,16 @@ namespace TordaVex.Helpers
         /// </summary>
         private static void Window_KeyUp(object sender, KeyEventArgs e)
         {
-            if (!controlHolded)
+            if (!controlHeld)
             {
                 timerStarted = false;
                 controlHoldTimer.Stop();
                 return;
             }
 
-            var wnds = Application.Current.Windows;
+            var windows = Application.Current.Windows;
 
-            foreach (Window w in wnds)
+            foreach (Window w in windows)
             {
                 if (w == Application.Current.MainWindow)
                     continue;
@@ -91,7 +91,7 @@ namespace TordaVex.Helpers
                 w.Opacity = 1;
             }
 
-            controlHolded = false;
+            controlHeld = false;
             timerStarted = false;
         }
 
