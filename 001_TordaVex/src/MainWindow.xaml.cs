@@ -887,17 +887,17 @@ namespace TordaVex
                         // Pressing Ctrl+V again without moving the mouse continues a streak: each
                         // paste is offset from the previous one by a vector of angle π/4 and
                         // length 20. Moving the mouse restarts the streak at the cursor.
-                        var lastCtrlVPos = sessionData.Get("CTRL+V_LAST_MOUSE_POS", new Point());
+                        var lastCtrlVPos = sessionData.Get(Keys.CTRL_V_LAST_MOUSE_POS, new Point());
                         if (currentCursorPos == lastCtrlVPos)
                         {
-                            var loc = sessionData.Get("CTRL_V_PASTE_STREAK_LAST_POS", CloneHelper.LastPasteLocation);
+                            var loc = sessionData.Get(Keys.CTRL_V_PASTE_STREAK_LAST_POS, CloneHelper.LastPasteLocation);
                             loc = MathHelper.Move(loc, new Helpers.Vector(Math.PI / 4, 20));
-                            sessionData.AddOrUpdate("CTRL_V_PASTE_STREAK_LAST_POS", loc);
+                            sessionData.AddOrUpdate(Keys.CTRL_V_PASTE_STREAK_LAST_POS, loc);
                             PasteClonedItems(loc);
                         } else
                         {
-                            sessionData.AddOrUpdate("CTRL+V_LAST_MOUSE_POS", currentCursorPos);
-                            sessionData.AddOrUpdate("CTRL_V_PASTE_STREAK_LAST_POS", currentCursorPos);
+                            sessionData.AddOrUpdate(Keys.CTRL_V_LAST_MOUSE_POS, currentCursorPos);
+                            sessionData.AddOrUpdate(Keys.CTRL_V_PASTE_STREAK_LAST_POS, currentCursorPos);
                             PasteClonedItems(currentCursorPos);
                         }
                         break;

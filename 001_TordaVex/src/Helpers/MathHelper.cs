@@ -50,9 +50,7 @@ namespace TordaVex.Helpers
             var x = p.X + (Math.Cos(v.AngleInRadians) * v.Length);
             var y = p.Y + (Math.Sin(v.AngleInRadians) * v.Length);
 
-            var newP = new Point(x, y);
-
-            return newP;
+            return new Point(x, y);
         }
 
         /// <summary>
@@ -66,10 +64,10 @@ namespace TordaVex.Helpers
             double x2 = p2.X;
             double y2 = p2.Y;
 
-            double SquaredX = Math.Pow((x2 - x1), 2);
-            double SquaredY = Math.Pow((y2 - y1), 2);
+            double squaredX = Math.Pow((x2 - x1), 2);
+            double squaredY = Math.Pow((y2 - y1), 2);
 
-            double len = Math.Sqrt(SquaredY + SquaredX);
+            double len = Math.Sqrt(squaredY + squaredX);
 
             var angle = Math.Atan2(y2 - y1, x2 - x1);
 

@@ -27,7 +27,7 @@ namespace TordaVex.UserControls
             set => SetValue(SelectedColorProperty, value);
         }
 
-        public ObservableCollection<Color> FilterdColors { get; set; } = [];
+        public ObservableCollection<Color> FilteredColors { get; set; } = [];
 
         public ColorPicker()
         {
@@ -41,11 +41,11 @@ namespace TordaVex.UserControls
                 var color = (Color)p.GetValue(null, null)!;
                 var name = p.Name;
                 allColors.Add(name, color);
-                FilterdColors.Add(color);
+                FilteredColors.Add(color);
             }
         }
 
-        private void MaintButton_Click(object sender, RoutedEventArgs e)
+        private void MainButton_Click(object sender, RoutedEventArgs e)
         {
             mainPopup.IsOpen = !mainPopup.IsOpen;
         }
@@ -58,11 +58,11 @@ namespace TordaVex.UserControls
             if (string.IsNullOrEmpty(keyword)) placeholder.Visibility = Visibility.Visible;
             else placeholder.Visibility = Visibility.Hidden;
 
-            FilterdColors.Clear();
+            FilteredColors.Clear();
             var targetColors = allColors.Where((c) => c.Key.ToLower().Contains(keyword)).Select((kv) => kv.Value);
             foreach (var c in targetColors)
             {
-                FilterdColors.Add(c);
+                FilteredColors.Add(c);
             }
         }
 

@@ -58,12 +58,12 @@ namespace TordaVex.UserControls
             get => IsValidHexCode ? textBox.Text : string.Empty;
             set
             {
-                // 从外部设置值时，验证 有效性
+                // A value set from outside is validated too.
                 textBox.Text = value ?? string.Empty;
                 // TextChanged puts back the last valid text when the value is invalid.
                 if (textBox.Text != (value ?? string.Empty))
                 {
-                    // 无效的逻辑处理 
+                    // An invalid value is reported.
                     NotifyInvalidInput();
                     inputTip.IsOpen = true;
                 }
@@ -78,7 +78,6 @@ namespace TordaVex.UserControls
 
         private string _lastValidInput = string.Empty;
 
-        // 验证有效性（核心逻辑）
         public bool IsValidHexCode
         {
             get

@@ -20,7 +20,7 @@ namespace TordaVex.UserControls
 
         public static readonly DependencyProperty SelectedViewModeProperty = DP.Register<ItemViewMode, ItemViewModeSelector>(
             "SelectedViewMode", ItemViewMode.None,
-            new PropertyChangedCallback(ViewModeChagnedCallback));
+            new PropertyChangedCallback(ViewModeChangedCallback));
 
         public ItemViewMode SelectedViewMode
         {
@@ -32,7 +32,7 @@ namespace TordaVex.UserControls
         /// Checking a radio button raises its Checked handler, which writes the same mode back. An
         /// equal value raises no further change, so this does not loop.
         /// </summary>
-        private static void ViewModeChagnedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void ViewModeChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ItemViewModeSelector control = (ItemViewModeSelector)d;
             ItemViewMode mode = (ItemViewMode)e.NewValue;

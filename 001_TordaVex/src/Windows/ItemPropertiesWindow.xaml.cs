@@ -46,7 +46,7 @@ namespace TordaVex.Windows
 
         public IItemTextEditor TextEditor => textFieldEditor;
 
-        public IViewModeSelector ViewModeSelector => viewModeSelctor;
+        public IViewModeSelector ViewModeSelector => viewModeSelector;
 
         public IDropDownOptionsDesigner DropDownOptionsDesigner => dropdownDesigner;
 
@@ -160,9 +160,9 @@ namespace TordaVex.Windows
             // work area, the panel goes right of the item. Otherwise it goes left: 100 + 200 - 360
             // - 50 = -110 for a 360-wide panel.
             double posX = left + ctrlInfo.X + ctrlInfo.Width * scale + distance;
-            double sizeX = posX + Width;
+            double rightEdge = posX + Width;
 
-            if (sizeX < workingArea.Width)
+            if (rightEdge < workingArea.Width)
                 Left = posX;
             else
                 Left = left + ctrlInfo.X  - Width - distance; 
@@ -181,12 +181,12 @@ namespace TordaVex.Windows
             if (TargetFormItem.FormItemType == typeof(CheckedBox) || TargetFormItem.FormItemType == typeof(UncheckedBox))
             {
                 textOptionsBorder.Visibility = Visibility.Hidden;
-                dropdownOptoinsBorder.Visibility = Visibility.Hidden;
+                dropdownOptionsBorder.Visibility = Visibility.Hidden;
             }
             else if (TargetFormItem.FormItemType == typeof(OneLineText) || TargetFormItem.FormItemType == typeof(MultiLineText))
             {
                 textOptionsBorder.Visibility = Visibility.Visible;
-                dropdownOptoinsBorder.Visibility = Visibility.Hidden;
+                dropdownOptionsBorder.Visibility = Visibility.Hidden;
 
                 textFieldEditor.AcceptReturn = TargetFormItem.FormItemType == typeof(MultiLineText);
                 textFieldEditor.ShowInputModeControl = TargetFormItem.FormItemType == typeof(OneLineText);
@@ -198,7 +198,7 @@ namespace TordaVex.Windows
             else if (TargetFormItem.FormItemType == typeof(Combo) || TargetFormItem.FormItemType == typeof(Dropdown))
             {
                 textOptionsBorder.Visibility = Visibility.Hidden;
-                dropdownOptoinsBorder.Visibility = Visibility.Visible;
+                dropdownOptionsBorder.Visibility = Visibility.Visible;
 
                 DropDownOptionsDesigner.ShowInputModeControl = TargetFormItem.FormItemType == typeof(Combo);
             }
@@ -270,7 +270,7 @@ namespace TordaVex.Windows
             TargetFormItem.FindMe();
         }
 
-        private void FontSizeControl_ValueChagned(object sender, IntegerUpDownValueChangedEventArgs e)
+        private void FontSizeControl_ValueChanged(object sender, IntegerUpDownValueChangedEventArgs e)
         {
             // Stored app-wide as a double under this resource key so later items can reuse the
             // size.
@@ -278,12 +278,12 @@ namespace TordaVex.Windows
             
         }
 
-        private void FontSizeContrl_ManualValueChanged(object sender, IntegerUpDownValueChangedEventArgs e)
+        private void FontSizeControl_ManualValueChanged(object sender, IntegerUpDownValueChangedEventArgs e)
         {
             InvalidatePreset();
         }
 
-        private void WidthControl_ManualValueChagned(object sender, IntegerUpDownValueChangedEventArgs e)
+        private void WidthControl_ManualValueChanged(object sender, IntegerUpDownValueChangedEventArgs e)
         {
             InvalidatePreset();
         }
