@@ -329,13 +329,13 @@ namespace MedicalDrawingApp
                 // afterwards, so stroke changes made inside the call are not recorded as new undo
                 // steps.
                 handle = false;
-                UndoCntrlZ();
+                Undo();
                 handle = true;
             }
             if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.Y)
             {
                 handle = false;
-                RedoCntrlY();
+                Redo();
                 handle = true;
             }
             if (e.Key == Key.Escape)
@@ -415,13 +415,13 @@ namespace MedicalDrawingApp
         private void Undo_click(object sender, RoutedEventArgs e)
         {
             handle = false;
-            UndoCntrlZ();
+            Undo();
             handle = true;
         }
         private void Redo_click(object sender, RoutedEventArgs e)
         {
             handle = false;
-            RedoCntrlY();
+            Redo();
             handle = true;
         }
         #endregion
@@ -523,7 +523,7 @@ namespace MedicalDrawingApp
             }
         }
 
-        public void UndoCntrlZ()
+        public void Undo()
         {
             if (undo.Count != 0)
             {
@@ -560,7 +560,7 @@ namespace MedicalDrawingApp
                 }
             }
         }
-        public void RedoCntrlY()
+        public void Redo()
         {
             if (redo.Count != 0)
             {
@@ -795,8 +795,8 @@ namespace MedicalDrawingApp
                         ExtractShapeFromCurrentResizer();
                     }
 
-                    var ib = inkCanvas.Background as ImageBrush;
-                    var sourceImage = ib.ImageSource as BitmapImage;
+                    var imageBrush = inkCanvas.Background as ImageBrush;
+                    var sourceImage = imageBrush.ImageSource as BitmapImage;
                     // The stream behind the background image is released here, because the PNG
                     // export writes back to the same file it came from.
                     sourceImage.StreamSource.Dispose();
@@ -916,18 +916,18 @@ namespace MedicalDrawingApp
             //initialize the group Table
             var groupableItems = formItems.Where(i => i.FormItem is IGroupable).Select(i => i.FormItem as IGroupable).ToList();
             // The group table has to be built before check handlers are wired, because
-            // Cbx_CheckChanged looks groups up through GroupHelper.
+            // CheckBox_CheckChanged looks groups up through GroupHelper.
             GroupHelper.InitializeGroupTable(groupableItems);
 
-            //wire the cbx group up
+            //wire the checkBox group up
             foreach (var item in groupableItems)
             {
                 if (item.IsGrouped)
                 {
                     // Grouped items are assumed to be checkboxes. A grouped IGroupable that is not
                     // an ICheckBox would throw here.
-                    var cbx = (ICheckBox)item;
-                    cbx.CheckChanged += Cbx_CheckChanged;
+                    var checkBox = (ICheckBox)item;
+                    checkBox.CheckChanged += CheckBox_CheckChanged;
                 }
             }
         }
@@ -1153,21 +1153,21 @@ namespace MedicalDrawingApp
 
         #endregion
 
-        private void Cbx_CheckChanged(object sender, CheckChangedEventArgs e)
+        private void CheckBox_CheckChanged(object sender, CheckChangedEventArgs e)
         {
             // Only checking a box matters. All other members of its group are then unchecked, so
             // at most one box per group stays checked.
             if (e.NewState == false)
                 return;
 
-            var cbx = (IGroupable)sender;
-            if (cbx.IsGrouped == false)
+            var checkBox = (IGroupable)sender;
+            if (checkBox.IsGrouped == false)
                 return;
 
-            var groupItems = GroupHelper.GetGroupItems(cbx.GroupId);
+            var groupItems = GroupHelper.GetGroupItems(checkBox.GroupId);
             foreach (var item in groupItems)
             {
-                if (item == cbx)
+                if (item == checkBox)
                 {
                     continue;
                 }

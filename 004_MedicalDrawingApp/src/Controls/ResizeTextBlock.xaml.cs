@@ -261,9 +261,9 @@ namespace MedicalDrawingApp.Controls
         private bool IsTopOffBorders(double newTop)
         {
             var viewScaleProperty = (double)parentCanvas.GetValue(AttachedProperties.ViewScaleProperty);
-            var newLeftRes = viewScaleProperty * newTop;
+            var scaledTop = viewScaleProperty * newTop;
             // Keeps a 5 px margin at the top and at the bottom in scaled pixels.
-            return newLeftRes < 5 || (newTop + ActualHeight) * viewScaleProperty >= parentCanvas.ActualHeight - 5;
+            return scaledTop < 5 || (newTop + ActualHeight) * viewScaleProperty >= parentCanvas.ActualHeight - 5;
         }
         private void ResizeFromRight(DragDeltaEventArgs e)
         {
@@ -315,7 +315,7 @@ namespace MedicalDrawingApp.Controls
         {
             // Detached so that setting Text here does not start the paste timer or a clamp.
             _textBox.TextChanged -= _textBox_TextChanged;
-            SetThumbsVisiblity(Visibility.Hidden);
+            SetThumbsVisibility(Visibility.Hidden);
             var index = container.Children.IndexOf(_textBox);
             _textBox.Text = text;
             _textBlock = new TextBlock
@@ -345,7 +345,7 @@ namespace MedicalDrawingApp.Controls
 
         public void Unseal()
         {
-            SetThumbsVisiblity(Visibility.Visible);
+            SetThumbsVisibility(Visibility.Visible);
             // Only valid after Seal; before that _textBlock may be null or not in the grid.
             var index = container.Children.IndexOf(_textBlock);
             this.container.Children.Remove(_textBlock);
@@ -371,24 +371,24 @@ namespace MedicalDrawingApp.Controls
             return (viewScaleProperty*(left + ActualWidth + 10) > parentCanvas.ActualWidth || left < 5);
         }
 
-        private void SetThumbsVisiblity(Visibility newVisiblity)
+        private void SetThumbsVisibility(Visibility newVisibility)
         {
-            TRThumb.Visibility = newVisiblity;
-            TLThumb.Visibility = newVisiblity;
-            BRThumb.Visibility = newVisiblity;
-            BLThumb.Visibility = newVisiblity;
-            RCThumb.Visibility = newVisiblity;
-            LCThumb.Visibility = newVisiblity;
-            LThumb.Visibility = newVisiblity;
-            RThumb.Visibility = newVisiblity;
-            BThumb.Visibility = newVisiblity;
-            TThumb.Visibility = newVisiblity;
+            TRThumb.Visibility = newVisibility;
+            TLThumb.Visibility = newVisibility;
+            BRThumb.Visibility = newVisibility;
+            BLThumb.Visibility = newVisibility;
+            RCThumb.Visibility = newVisibility;
+            LCThumb.Visibility = newVisibility;
+            LThumb.Visibility = newVisibility;
+            RThumb.Visibility = newVisibility;
+            BThumb.Visibility = newVisibility;
+            TThumb.Visibility = newVisibility;
         }
         
         public void ToggleBold()
         {
-            var fw = _textBox.FontWeight;
-            if(fw == FontWeights.Bold)
+            var fontWeight = _textBox.FontWeight;
+            if(fontWeight == FontWeights.Bold)
             {
                 _textBox.FontWeight = FontWeights.Regular;
             }
@@ -399,9 +399,9 @@ namespace MedicalDrawingApp.Controls
         }
         public void ToggleItalic()
         {
-            var fw = _textBox.FontStyle;
+            var fontStyle = _textBox.FontStyle;
             // Any style other than Normal, such as Oblique, toggles back to Normal.
-            if (fw == FontStyles.Normal)
+            if (fontStyle == FontStyles.Normal)
             {
                 _textBox.FontStyle = FontStyles.Italic;
             }

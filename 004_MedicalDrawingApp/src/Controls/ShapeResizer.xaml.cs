@@ -82,11 +82,11 @@ namespace MedicalDrawingApp.Controls
         {
             var width = _shape.Width - e.HorizontalChange;
             var height = ShouldKeepAspectRatio ? width / _aspectRatio.Value : _shape.Height + e.VerticalChange;
-            SetWidthAndHeight(width, height, e.HorizontalChange, height - _shape.Height, out var widthReSized, out _);
+            SetWidthAndHeight(width, height, e.HorizontalChange, height - _shape.Height, out var widthResized, out _);
             
             // The left edge only moves when the width was accepted; moving it after a refused
             // resize would shift the shape without shrinking it.
-            if (widthReSized)
+            if (widthResized)
             {
                 var left = GetLeft(this);
                 var edit = left + e.HorizontalChange;
@@ -103,9 +103,9 @@ namespace MedicalDrawingApp.Controls
             // The top edge moves by the height change, which is the vertical drag only without a kept ratio.
             var dy = _shape.Height - height;
             
-            SetWidthAndHeight(width, height, e.HorizontalChange, dy, out var widthReSized, out var heightReSized);
+            SetWidthAndHeight(width, height, e.HorizontalChange, dy, out var widthResized, out var heightResized);
             
-            if (widthReSized)
+            if (widthResized)
             {
                 var left = GetLeft(this);
                 var edit = left + e.HorizontalChange;
@@ -113,7 +113,7 @@ namespace MedicalDrawingApp.Controls
             }
 
             // Top moves only if the height was accepted, so the bottom edge stays fixed.
-            if (heightReSized)
+            if (heightResized)
             {
                 var top = GetTop(this);
                 var edit = top + dy;
@@ -129,9 +129,9 @@ namespace MedicalDrawingApp.Controls
             var height = ShouldKeepAspectRatio ? width / _aspectRatio.Value : _shape.Height - e.VerticalChange;
             var dy = _shape.Height - height;
             
-            SetWidthAndHeight(width, height, e.HorizontalChange, dy, out _, out var heightReSized);
+            SetWidthAndHeight(width, height, e.HorizontalChange, dy, out _, out var heightResized);
 
-            if (heightReSized)
+            if (heightResized)
             {
                 var top = GetTop(this);
                 var edit = top + dy;
@@ -186,24 +186,24 @@ namespace MedicalDrawingApp.Controls
             var left = GetLeft(this);
             var top = GetTop(this);
 
-            var edittedLeft = left + horizontalChange;
-            var edittedTop = top + verticalChange;
+            var editedLeft = left + horizontalChange;
+            var editedTop = top + verticalChange;
 
             var inkCanvas = Parent as InkCanvas;
             // The move is applied only when both the right and bottom edges stay inside the
             // canvas; a move past one edge is dropped whole.
-            if (edittedLeft + ActualWidth < inkCanvas.ActualWidth && edittedTop + ActualHeight < inkCanvas.ActualHeight)
+            if (editedLeft + ActualWidth < inkCanvas.ActualWidth && editedTop + ActualHeight < inkCanvas.ActualHeight)
             {
-                SetLeft(this, edittedLeft);
-                SetTop(this, edittedTop);
+                SetLeft(this, editedLeft);
+                SetTop(this, editedTop);
             }
             // Left and top are clamped to zero even when the move above was refused, so dragging
             // past the top or left edge pins the frame there.
-            if (edittedLeft < 0)
+            if (editedLeft < 0)
             {
                 SetLeft(this, 0);
             }
-            if (edittedTop < 0)
+            if (editedTop < 0)
             {
                 SetTop(this, 0);
             }

@@ -318,8 +318,8 @@ namespace MedicalDrawingApp.FormRender
             var arrowPoints =
                 arrowPointStr.Split('|').Select(pointStr =>
                 {
-                    var coor = pointStr.Split(',');
-                    return new Point(double.Parse(coor[0]), double.Parse(coor[1]));
+                    var coordinates = pointStr.Split(',');
+                    return new Point(double.Parse(coordinates[0]), double.Parse(coordinates[1]));
                 });
             var arrow = new Polyline()
             {

@@ -335,7 +335,7 @@ namespace MedicalDrawingApp.FormSerialization
         {
             var x = InkCanvas.GetLeft(star);
             var y = InkCanvas.GetTop(star);
-            var strokethickness = StarDrawer.GetStarStrokeThickness(star);
+            var strokeThickness = StarDrawer.GetStarStrokeThickness(star);
             var color = StarDrawer.GetStarColor(star);
 
             writer.WriteStartElement(XmlTags.Star);
@@ -345,7 +345,7 @@ namespace MedicalDrawingApp.FormSerialization
             // been rendered is saved with no size.
             writer.WriteAttributeString(XmlAttributes.Width, star.ActualWidth.ToString("0.##"));
             writer.WriteAttributeString(XmlAttributes.Height, star.ActualHeight.ToString("0.##"));
-            writer.WriteAttributeString(XmlAttributes.PenSize, strokethickness.ToString());
+            writer.WriteAttributeString(XmlAttributes.PenSize, strokeThickness.ToString());
             writer.WriteAttributeString(XmlAttributes.Color, color.ToHexCode());
             writer.WriteEndElement();
         }
@@ -431,24 +431,24 @@ namespace MedicalDrawingApp.FormSerialization
             return sb.ToString();
         }
 
-        private void WriteResizeText(ResizeTextBlock t)
+        private void WriteResizeText(ResizeTextBlock resizeText)
         {
             // The text position comes from Canvas attached properties, not InkCanvas ones as for
             // the shapes.
-            double xpos = (double)t.GetValue(Canvas.LeftProperty);
-            double ypos = (double)t.GetValue(Canvas.TopProperty);
+            double xpos = (double)resizeText.GetValue(Canvas.LeftProperty);
+            double ypos = (double)resizeText.GetValue(Canvas.TopProperty);
 
             writer.WriteStartElement(XmlTags.Text);
 
-            writer.WriteAttributeString(XmlAttributes.Value, t.Text);
-            writer.WriteAttributeString(XmlAttributes.FontFamily, t.FontFamily.ToString());
-            writer.WriteAttributeString(XmlAttributes.FontSize, t.FontSize.ToString());
-            writer.WriteAttributeString(XmlAttributes.TextColor, t.TextColor.ToHexCode());
+            writer.WriteAttributeString(XmlAttributes.Value, resizeText.Text);
+            writer.WriteAttributeString(XmlAttributes.FontFamily, resizeText.FontFamily.ToString());
+            writer.WriteAttributeString(XmlAttributes.FontSize, resizeText.FontSize.ToString());
+            writer.WriteAttributeString(XmlAttributes.TextColor, resizeText.TextColor.ToHexCode());
             writer.WriteAttributeString(XmlAttributes.Xpos, xpos.ToString());
             writer.WriteAttributeString(XmlAttributes.Ypos, ypos.ToString());
             // "N0" rounds to a whole number and adds group separators in cultures that use them,
             // for example 1234.6 becomes "1,235".
-            writer.WriteAttributeString(XmlAttributes.Width, t.ActualWidth.ToString("N0"));
+            writer.WriteAttributeString(XmlAttributes.Width, resizeText.ActualWidth.ToString("N0"));
 
             writer.WriteEndElement();
 

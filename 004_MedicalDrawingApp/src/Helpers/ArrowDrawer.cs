@@ -31,14 +31,14 @@ namespace MedicalDrawingApp.Helpers
 
                 // When two PenSizes share a value, the first match wins. For example, with Small
                 // equal to Medium the size becomes 1.
-                if (value == PenSizes.Small) Size = 1;
-                else if (value == PenSizes.Medium) Size = 2;
-                else if (value == PenSizes.Large) Size = 3;
+                if (value == PenSizes.Small) Size = SmallSize;
+                else if (value == PenSizes.Medium) Size = MediumSize;
+                else if (value == PenSizes.Large) Size = LargeSize;
                 else throw new InvalidProgramException();
             }
         }
 
-        public double Size { get; set; } = 1;
+        public double Size { get; set; } = SmallSize;
 
         public bool IsSolid { get; set; } = false;
 
@@ -88,9 +88,7 @@ namespace MedicalDrawingApp.Helpers
             double length = Length(p1, p2);
             Point p2transposed = new Point(p1.X + length, p1.Y);
             double theta = GetAngleFor(p1, p2);
-            Polyline arrow = DrawCastedArrow(p1, p2transposed, theta);
-
-            return arrow;
+            return DrawCastedArrow(p1, p2transposed, theta);
         }
 
         private Polyline DrawCastedArrow(Point p1, Point p2, double theta)
@@ -178,30 +176,30 @@ namespace MedicalDrawingApp.Helpers
         /// </summary>
         private double GetAngleFor(Point p1, Point p2)
         {
-            bool xlower = p2.X < p1.X;
-            bool ylower = p2.Y < p1.Y;
-            bool fourth = ylower && p2.X >= p1.X;
+            bool isLeft = p2.X < p1.X;
+            bool isAbove = p2.Y < p1.Y;
+            bool isFourthQuadrant = isAbove && p2.X >= p1.X;
 
-            Point p2altered = new Point(p2.X, p1.Y);
+            Point p2Horizontal = new Point(p2.X, p1.Y);
 
-            double p1p2dist = Length(p1, p2);
-            double p2p2adist = Length(p2, p2altered);
-            double p1p2adist = Length(p1, p2altered);
+            double distance = Length(p1, p2);
+            double verticalDistance = Length(p2, p2Horizontal);
+            double horizontalDistance = Length(p1, p2Horizontal);
 
             // When the two points coincide this divides zero by zero. That cannot happen here
             // because drags under 150 pixels return early.
-            double temp1 = p1p2adist / p1p2dist;
-            double temp2 = Math.Acos(temp1);
-            temp2 = RadToDeg(temp2);
+            double cosine = horizontalDistance / distance;
+            double angle = Math.Acos(cosine);
+            angle = RadToDeg(angle);
 
-            if (fourth)
-                return 360 - temp2;
-            else if (xlower && ylower)
-                return 180 + temp2;
-            else if (xlower)
-                return 180 - temp2;
+            if (isFourthQuadrant)
+                return 360 - angle;
+            else if (isLeft && isAbove)
+                return 180 + angle;
+            else if (isLeft)
+                return 180 - angle;
 
-            return temp2;
+            return angle;
         }
 
         private double RadToDeg(double rad) => rad * (180 / Math.PI);

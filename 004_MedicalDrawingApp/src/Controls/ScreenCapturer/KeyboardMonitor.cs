@@ -27,8 +27,8 @@ namespace MedicalDrawingApp.Controls.ScreenCapturer
 
             // Bit 31 of lParam is the key-transition flag for WH_KEYBOARD; it is set on key
             // release, so KeyDown is raised when the key comes up.
-            var state2 = (ulong)state & 0xFFFFFFFF80000000;
-            bool isSet = state2 > 0;
+            var transitionBits = (ulong)state & 0xFFFFFFFF80000000;
+            bool isSet = transitionBits > 0;
 
             // A negative code must be passed on unprocessed, as the hook protocol requires.
             if (code < 0)
