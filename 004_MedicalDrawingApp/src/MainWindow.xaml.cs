@@ -36,7 +36,7 @@ namespace MedicalDrawingApp
         private ResizeTextBlock currentText;
         private ShapeResizer shapeResizer;
         private TextBox focusedTextbox;
-        bool handle = true;
+        bool recordStrokes = true;
         readonly Stack<object> undo = new Stack<object>();
         readonly Stack<object> redo = new Stack<object>();
         private double originalImageHeight;
@@ -302,21 +302,19 @@ namespace MedicalDrawingApp
         {
             // Only the first added item is read. A selection change that adds no items would throw
             // here.
-            var addedItem = (Color)e.AddedItems[0];
-
-            SelectedColor = addedItem;
+            SelectedColor = (Color)e.AddedItems[0];
         }
         #region Drawing Events
         private void Strokes_StrokesChanged(object sender, StrokeCollectionChangedEventArgs e)
         {
-            // The handle flag is false while undo or redo runs. That keeps strokes re-added by
+            // The recordStrokes flag is false while undo or redo runs. That keeps strokes re-added by
             // redo from being pushed onto the undo stack a second time, which would duplicate
             // entries.
-            if (handle)
+            if (recordStrokes)
             {
-                foreach (Stroke t in e.Added)
+                foreach (Stroke stroke in e.Added)
                 {
-                    undo.Push(t);
+                    undo.Push(stroke);
                 }
             }
         }
@@ -325,18 +323,18 @@ namespace MedicalDrawingApp
         {
             if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.Z)
             {
-                // Every keyboard branch clears handle for the duration of its call and restores it
+                // Every keyboard branch clears recordStrokes for the duration of its call and restores it
                 // afterwards, so stroke changes made inside the call are not recorded as new undo
                 // steps.
-                handle = false;
+                recordStrokes = false;
                 Undo();
-                handle = true;
+                recordStrokes = true;
             }
             if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.Y)
             {
-                handle = false;
+                recordStrokes = false;
                 Redo();
-                handle = true;
+                recordStrokes = true;
             }
             if (e.Key == Key.Escape)
             {
@@ -347,21 +345,21 @@ namespace MedicalDrawingApp
             }
             if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.B)
             {
-                handle = false;
+                recordStrokes = false;
                 ToggleBoldText();
-                handle = true;
+                recordStrokes = true;
             }
             if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.I)
             {
-                handle = false;
+                recordStrokes = false;
                 ToggleItalicText();
-                handle = true;
+                recordStrokes = true;
             }
             if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.U)
             {
-                handle = false;
+                recordStrokes = false;
                 MakeTextUnderlined();
-                handle = true;
+                recordStrokes = true;
             }
             if (e.Key == Key.Delete)
             {
@@ -414,15 +412,15 @@ namespace MedicalDrawingApp
 
         private void Undo_click(object sender, RoutedEventArgs e)
         {
-            handle = false;
+            recordStrokes = false;
             Undo();
-            handle = true;
+            recordStrokes = true;
         }
         private void Redo_click(object sender, RoutedEventArgs e)
         {
-            handle = false;
+            recordStrokes = false;
             Redo();
-            handle = true;
+            recordStrokes = true;
         }
         #endregion
 
@@ -581,11 +579,11 @@ namespace MedicalDrawingApp
                         text.Seal();
                     ContainerCanvas.Children.Add(text);
                 }
-                else if (item is Canvas)
+                else if (item is Canvas canvas)
                 {
                     // Redo puts a Canvas back into RootGrid, while undo removes non-text elements
                     // from ContainerCanvas, so the two branches do not target the same parent.
-                    RootGrid.Children.Add((Canvas)item);
+                    RootGrid.Children.Add(canvas);
                 }
             }
         }
@@ -611,7 +609,7 @@ namespace MedicalDrawingApp
         //This completes the drawing / erase process 
         private void PostDrawing()
         {
-            handle = true;
+            recordStrokes = true;
             inkCanvas.UseCustomCursor = false;
         }
 
@@ -634,18 +632,18 @@ namespace MedicalDrawingApp
         /// </summary>
         private void LoadImage(string imageLocationWithName)
         {
-            FileStream filesStream = File.OpenRead(imageLocationWithName);
+            FileStream fileStream = File.OpenRead(imageLocationWithName);
 
-            BitmapImage theImage = new BitmapImage();
-            theImage.BeginInit();
-            theImage.StreamSource = filesStream;
-            theImage.EndInit();
+            BitmapImage image = new BitmapImage();
+            image.BeginInit();
+            image.StreamSource = fileStream;
+            image.EndInit();
 
-            originalImageWidth = theImage.PixelWidth;
-            originalImageHeight = theImage.PixelHeight;
+            originalImageWidth = image.PixelWidth;
+            originalImageHeight = image.PixelHeight;
 
             //Center image in Canvas
-            inkCanvas.Background = new ImageBrush(theImage) { Stretch = Stretch.None };
+            inkCanvas.Background = new ImageBrush(image) { Stretch = Stretch.None };
 
 
             ApplyScaleValue(out double scale);
@@ -685,8 +683,8 @@ namespace MedicalDrawingApp
 
         private void EraserButton_Click(object sender, RoutedEventArgs e)
         {
-            CheckBox theSender = (CheckBox)sender;
-            if (theSender.IsChecked.Value)
+            CheckBox eraserCheckBox = (CheckBox)sender;
+            if (eraserCheckBox.IsChecked.Value)
             {
                 // The editing mode and cursor are saved so that unticking the eraser can restore
                 // the tool that was active before.
