@@ -333,7 +333,7 @@ namespace MedicalDrawingApp.FormRender
                 arrow.StrokeThickness = penThickness;
                 arrow.Stroke = new SolidColorBrush(color)
                 {
-                    Opacity = IsHighlighter ? 0.5 : 1
+                    Opacity = IsHighlighter ? AppParameters.HighlighterOpacity : 1
                 };
 
                 arrow.SetValue(AttachedProperties.DrawingToolProperty,DrawingTool.ArrowOutline);
@@ -344,7 +344,7 @@ namespace MedicalDrawingApp.FormRender
                 arrow.StrokeThickness = 0;
                 arrow.Fill = new SolidColorBrush(color)
                 {
-                    Opacity = IsHighlighter ? 0.5 : 1
+                    Opacity = IsHighlighter ? AppParameters.HighlighterOpacity : 1
                 };
                 arrow.SetValue(AttachedProperties.DrawingToolProperty,DrawingTool.Arrow);
             }
@@ -376,7 +376,7 @@ namespace MedicalDrawingApp.FormRender
             {
                 Stroke = new SolidColorBrush(color)
                 {
-                    Opacity = IsHighlighter ? 0.5 : 1
+                    Opacity = IsHighlighter ? AppParameters.HighlighterOpacity : 1
                 },
                 StrokeThickness = penSize,
                 Width = width,
@@ -435,7 +435,7 @@ namespace MedicalDrawingApp.FormRender
             {
                 Stroke = new SolidColorBrush(color)
                 {
-                    Opacity = IsHighlighter ? 0.5 : 1
+                    Opacity = IsHighlighter ? AppParameters.HighlighterOpacity : 1
                 },
                 StrokeThickness = penSize,
                 X2 = x2,

@@ -25,7 +25,7 @@ namespace MedicalDrawingApp.Helpers
             // Highlighter mode halves the brush opacity so the marks underneath stay visible.
             var brush = new SolidColorBrush(StrokeColor)
             {
-                Opacity = IsHighlighter ? 0.5 : 1.0
+                Opacity = IsHighlighter ? AppParameters.HighlighterOpacity : 1.0
             };
 
 
